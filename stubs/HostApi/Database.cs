@@ -1,0 +1,398 @@
+// Stand-in for the host's drawing database: ids, objects, transactions, tables and XData.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.AutoCAD.Geometry;
+using StandIn;
+
+namespace Autodesk.AutoCAD.DatabaseServices
+{
+    public enum OpenMode { ForRead, ForWrite, ForNotify }
+
+    public struct Handle
+    {
+        public Handle(long value) { Value = value; }
+        public long Value { get; }
+        public override string ToString() => Value.ToString();
+    }
+
+    public struct ObjectId : IEquatable<ObjectId>
+    {
+        internal ObjectId(Database database, long handle) { Database = database; Handle = new Handle(handle); }
+        public static ObjectId Null => default(ObjectId);
+        public Database Database { get; }
+        public Handle Handle { get; }
+        public bool IsNull => Database == null;
+        public bool IsValid => !IsNull && Database.Find(Handle.Value) != null;
+        public bool IsErased => IsValid && Database.Find(Handle.Value).IsErased;
+        public DBObject GetObject(OpenMode mode) => GetObject(mode, false);
+        public DBObject GetObject(OpenMode mode, bool openErased)
+        {
+            var obj = IsNull ? null : Database.Find(Handle.Value);
+            if (obj == null)
+                throw new Runtime.Exception(Runtime.ErrorStatus.NullObjectId);
+            if (obj.IsErased && !openErased)
+                throw new Runtime.Exception(Runtime.ErrorStatus.WasErased);
+            return obj;
+        }
+        public bool Equals(ObjectId other) => Database == other.Database && Handle.Value == other.Handle.Value;
+        public override bool Equals(object obj) => obj is ObjectId id && Equals(id);
+        public override int GetHashCode() => Handle.Value.GetHashCode();
+        public static bool operator ==(ObjectId a, ObjectId b) => a.Equals(b);
+        public static bool operator !=(ObjectId a, ObjectId b) => !a.Equals(b);
+        public override string ToString() => IsNull ? "(0)" : "(" + Handle + ")";
+    }
+
+    public class ObjectIdCollection : List<ObjectId>
+    {
+        public ObjectIdCollection() { }
+        public ObjectIdCollection(IEnumerable<ObjectId> ids) : base(ids) { }
+    }
+
+    public abstract class DBObject : Autodesk.AutoCAD.GraphicsInterface.Drawable, IDisposable
+    {
+        internal List<TypedValue> _xdata = new List<TypedValue>();
+        public Database Database { get; internal set; }
+        internal long HandleValue;
+        public ObjectId ObjectId => Database == null ? ObjectId.Null : new ObjectId(Database, HandleValue);
+        public ObjectId Id => ObjectId;
+        public Handle Handle => new Handle(HandleValue);
+        public ObjectId OwnerId { get; internal set; }
+        public bool IsErased { get; private set; }
+        public bool IsWriteEnabled => true;
+        public void UpgradeOpen() { }
+        public void DowngradeOpen() { }
+        public void Erase() => Erase(true);
+        public void Erase(bool erasing) { IsErased = erasing; }
+        public virtual void Dispose() { }
+        public virtual void SetDatabaseDefaults() { }
+
+        /// <summary>A copy that belongs to no database.</summary>
+        public virtual object Clone()
+        {
+            var copy = (DBObject)Snapshot.Copy(this, new Dictionary<object, object>(), true);
+            copy.Database = null;
+            copy.HandleValue = 0;
+            copy.OwnerId = ObjectId.Null;
+            return copy;
+        }
+
+        public ResultBuffer XData
+        {
+            get => _xdata.Count == 0 ? null : new ResultBuffer(_xdata.ToArray());
+            set
+            {
+                // Each application section in the new buffer replaces that application's section.
+                foreach (var section in ResultBuffer.Sections(value?.AsArray() ?? new TypedValue[0]))
+                {
+                    var old = ResultBuffer.Sections(_xdata.ToArray()).Where(s => (string)s[0].Value != (string)section[0].Value);
+                    _xdata = old.SelectMany(s => s).ToList();
+                    if (section.Count > 1)
+                        _xdata.AddRange(section);
+                }
+            }
+        }
+
+        public ResultBuffer GetXDataForApplication(string applicationName)
+        {
+            var section = ResultBuffer.Sections(_xdata.ToArray()).FirstOrDefault(s => string.Equals((string)s[0].Value, applicationName, StringComparison.OrdinalIgnoreCase));
+            return section == null ? null : new ResultBuffer(section.ToArray());
+        }
+
+        /// <summary>Writes this object's own fields to a drawing record.</summary>
+        protected internal virtual void Write(Record record)
+        {
+            if (_xdata.Count > 0)
+                record.Set("xdata", string.Join("|", _xdata.Select(t => t.TypeCode + ":" + Record.Format(t.Value))));
+        }
+
+        /// <summary>Reads this object's own fields from a drawing record.</summary>
+        protected internal virtual void Read(Record record)
+        {
+            var xdata = record.Get("xdata");
+            if (xdata != null)
+                _xdata = xdata.Split('|').Select(TypedValue.Parse).ToList();
+        }
+    }
+
+    public abstract class Entity : DBObject
+    {
+        public string Layer { get; set; } = "0";
+        public ObjectId LayerId
+        {
+            get => Database == null ? ObjectId.Null : ((LayerTable)Database.LayerTableId.GetObject(OpenMode.ForRead))[Layer];
+            set => Layer = ((LayerTableRecord)value.GetObject(OpenMode.ForRead)).Name;
+        }
+        public int ColorIndex { get; set; } = 256;
+        public Colors.Color Color
+        {
+            get => Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, (short)ColorIndex);
+            set => ColorIndex = value.ColorIndex;
+        }
+        public ObjectId BlockId => OwnerId;
+        public virtual void TransformBy(Matrix3d transform) { }
+
+        protected internal override void Write(Record record)
+        {
+            record.Set("layer", Layer);
+            base.Write(record);
+        }
+
+        protected internal override void Read(Record record)
+        {
+            Layer = record.Get("layer") ?? Layer;
+            base.Read(record);
+        }
+    }
+
+    public class Database : IDisposable
+    {
+        private readonly SortedDictionary<long, DBObject> _objects = new SortedDictionary<long, DBObject>();
+        private long _nextHandle = 1;
+        internal readonly List<Transaction> Transactions = new List<Transaction>();
+
+        public Database()
+        {
+            TransactionManager = new TransactionManager(this);
+            BlockTableId = Add(new BlockTable());
+            var modelSpace = new BlockTableRecord { Name = BlockTableRecord.ModelSpace };
+            ((BlockTable)BlockTableId.GetObject(OpenMode.ForWrite)).Add(modelSpace);
+            LayerTableId = Add(new LayerTable());
+            ((LayerTable)LayerTableId.GetObject(OpenMode.ForWrite)).Add(new LayerTableRecord { Name = "0" });
+            RegAppTableId = Add(new RegAppTable());
+        }
+
+        public TransactionManager TransactionManager { get; }
+        public ObjectId BlockTableId { get; }
+        public ObjectId LayerTableId { get; }
+        public ObjectId RegAppTableId { get; }
+        public ObjectId CurrentSpaceId => ((BlockTable)BlockTableId.GetObject(OpenMode.ForRead))[BlockTableRecord.ModelSpace];
+        public string Filename { get; internal set; }
+        public void Dispose() { }
+
+        /// <summary>Makes the object database-resident and gives it a handle.</summary>
+        public ObjectId AddDBObject(DBObject obj) => Add(obj);
+
+        internal ObjectId Add(DBObject obj, long handle = 0)
+        {
+            if (obj.Database == this)
+                return obj.ObjectId;
+            if (handle == 0)
+                handle = _nextHandle;
+            _nextHandle = Math.Max(_nextHandle, handle + 1);
+            obj.Database = this;
+            obj.HandleValue = handle;
+            _objects[handle] = obj;
+            return obj.ObjectId;
+        }
+
+        internal DBObject Find(long handle) => _objects.TryGetValue(handle, out var obj) ? obj : null;
+
+        /// <summary>Every live object, in handle order.</summary>
+        internal IEnumerable<DBObject> Objects => _objects.Values.Where(o => !o.IsErased).ToList();
+
+        public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier) =>
+            Find(objHandle.Value) == null ? ObjectId.Null : new ObjectId(this, objHandle.Value);
+
+        internal Dictionary<long, DBObject> Table => new Dictionary<long, DBObject>(_objects);
+
+        internal void RestoreTable(Dictionary<long, DBObject> table)
+        {
+            foreach (var handle in _objects.Keys.ToList())
+                if (!table.ContainsKey(handle))
+                {
+                    _objects[handle].Database = null;
+                    _objects.Remove(handle);
+                }
+        }
+    }
+
+    public class TransactionManager
+    {
+        private readonly Database _database;
+        internal TransactionManager(Database database) { _database = database; }
+        public Transaction StartTransaction()
+        {
+            var tr = new Transaction(_database);
+            _database.Transactions.Add(tr);
+            return tr;
+        }
+        public Transaction StartOpenCloseTransaction() => StartTransaction();
+        public Transaction TopTransaction => _database.Transactions.LastOrDefault();
+        public int NumberOfActiveTransactions => _database.Transactions.Count;
+        public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode);
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add) => _database.Add(obj);
+    }
+
+    /// <summary>
+    /// Changes made while the transaction is open are kept by Commit; disposing it without a
+    /// commit puts every object back as it was when the transaction started.
+    /// </summary>
+    public class Transaction : IDisposable
+    {
+        private readonly Database _database;
+        private readonly Snapshot _snapshot;
+        private bool _done;
+
+        internal Transaction(Database database)
+        {
+            _database = database;
+            _snapshot = new Snapshot(database);
+        }
+
+        public TransactionManager TransactionManager => _database.TransactionManager;
+        public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode);
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.GetObject(mode, openErased);
+        public void AddNewlyCreatedDBObject(DBObject obj, bool add)
+        {
+            if (add)
+                _database.Add(obj);
+        }
+
+        public void Commit()
+        {
+            _done = true;
+            _database.Transactions.Remove(this);
+        }
+
+        public void Abort()
+        {
+            if (_done)
+                return;
+            _done = true;
+            _snapshot.Restore();
+            _database.Transactions.Remove(this);
+        }
+
+        public void Dispose() => Abort();
+    }
+
+    public abstract class SymbolTableRecord : DBObject
+    {
+        public string Name { get; set; }
+
+        protected internal override void Write(Record record)
+        {
+            record.Set("name", Name);
+            base.Write(record);
+        }
+
+        protected internal override void Read(Record record)
+        {
+            Name = record.Get("name");
+            base.Read(record);
+        }
+    }
+
+    public abstract class SymbolTable : DBObject, IEnumerable<ObjectId>
+    {
+        internal List<ObjectId> Records = new List<ObjectId>();
+
+        private IEnumerable<SymbolTableRecord> Live =>
+            Records.Where(id => !id.IsErased).Select(id => (SymbolTableRecord)id.GetObject(OpenMode.ForRead));
+
+        public bool Has(string name) => Live.Any(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase));
+
+        public ObjectId this[string name] =>
+            Live.FirstOrDefault(r => string.Equals(r.Name, name, StringComparison.OrdinalIgnoreCase))?.ObjectId
+            ?? throw new Runtime.Exception(Runtime.ErrorStatus.KeyNotFound);
+
+        public ObjectId Add(SymbolTableRecord record)
+        {
+            if (Has(record.Name))
+                throw new Runtime.Exception(Runtime.ErrorStatus.DuplicateRecordName);
+            var id = Database.Add(record);
+            record.OwnerId = ObjectId;
+            Records.Add(id);
+            return id;
+        }
+
+        public IEnumerator<ObjectId> GetEnumerator() => Live.Select(r => r.ObjectId).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class BlockTable : SymbolTable { }
+    public class LayerTable : SymbolTable { }
+    public class RegAppTable : SymbolTable { }
+    public class LayerTableRecord : SymbolTableRecord { }
+    public class RegAppTableRecord : SymbolTableRecord { }
+
+    public class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
+    {
+        public const string ModelSpace = "*Model_Space";
+        public const string PaperSpace = "*Paper_Space";
+        internal List<ObjectId> Entities = new List<ObjectId>();
+
+        public ObjectId AppendEntity(Entity entity)
+        {
+            var id = Database.Add(entity);
+            entity.OwnerId = ObjectId;
+            Entities.Add(id);
+            return id;
+        }
+
+        public IEnumerator<ObjectId> GetEnumerator() => Entities.Where(id => id.IsValid && !id.IsErased).ToList().GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public static class SymbolUtilityServices
+    {
+        public static ObjectId GetBlockModelSpaceId(Database db) => db.CurrentSpaceId;
+    }
+
+    public enum DxfCode : short
+    {
+        Text = 1,
+        ExtendedDataAsciiString = 1000,
+        ExtendedDataRegAppName = 1001,
+        ExtendedDataReal = 1040,
+        ExtendedDataInteger16 = 1070,
+        ExtendedDataInteger32 = 1071,
+    }
+
+    public struct TypedValue
+    {
+        public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
+        public short TypeCode { get; }
+        public object Value { get; }
+
+        internal static TypedValue Parse(string text)
+        {
+            var colon = text.IndexOf(':');
+            var code = short.Parse(text.Substring(0, colon));
+            var value = text.Substring(colon + 1);
+            switch (code)
+            {
+                case 1040: return new TypedValue(code, Record.ParseDouble(value));
+                case 1070: return new TypedValue(code, short.Parse(value));
+                case 1071: return new TypedValue(code, int.Parse(value));
+                default: return new TypedValue(code, value);
+            }
+        }
+    }
+
+    public class ResultBuffer : IEnumerable<TypedValue>, IDisposable
+    {
+        private readonly List<TypedValue> _values;
+        public ResultBuffer(params TypedValue[] values) { _values = values.ToList(); }
+        public void Add(TypedValue value) => _values.Add(value);
+        public TypedValue[] AsArray() => _values.ToArray();
+        public IEnumerator<TypedValue> GetEnumerator() => _values.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        public void Dispose() { }
+
+        /// <summary>Splits XData into one list per application, each starting with its 1001 name.</summary>
+        internal static List<List<TypedValue>> Sections(TypedValue[] values)
+        {
+            var sections = new List<List<TypedValue>>();
+            foreach (var value in values)
+            {
+                if (value.TypeCode == (short)DxfCode.ExtendedDataRegAppName)
+                    sections.Add(new List<TypedValue>());
+                sections.LastOrDefault()?.Add(value);
+            }
+            return sections;
+        }
+    }
+}

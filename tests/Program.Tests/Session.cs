@@ -1,0 +1,39 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.AutoCAD.DatabaseServices;
+using StandIn;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+    /// <summary>Runs the stand-in host over a test drawing with typed input, as a user would.</summary>
+    public class Session
+    {
+        public string Output;
+        public Database Database => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
+
+        public static string Drawing(string name) =>
+            Path.Combine(Path.GetDirectoryName(typeof(Session).Assembly.Location), "drawings", name);
+
+        /// <summary>Opens the drawing, loads the plug-ins, then runs the input lines as commands and answers.</summary>
+        public static Session Run(string drawing, Assembly[] plugins, params string[] input)
+        {
+            HostIO.NewSession();
+            var output = new StringWriter();
+            HostIO.In = new StringReader(string.Join("\n", input) + "\n");
+            HostIO.Out = output;
+            var host = new Host();
+            host.Open(Drawing(drawing));
+            foreach (var plugin in plugins)
+                host.Load(plugin);
+            host.Run();
+            return new Session { Output = output.ToString() };
+        }
+
+        public T[] All<T>() => Database.Objects.OfType<T>().ToArray();
+        public T Named<T>(string name) => All<T>().Single(o => (string)o.GetType().GetProperty("Name").GetValue(o) == name);
+    }
+}
