@@ -187,12 +187,9 @@ namespace StandIn
                     throw new InvalidDataException($"{path}:{number}: {ex.Message}", ex);
                 }
             }
-            DatabaseDefaults?.Invoke(db);
+            Autodesk.Civil.ApplicationServices.CivilDocument.AddTemplateDefaults(db);
             return db;
         }
-
-        /// <summary>Fills in what a new drawing has from its template; run after each load.</summary>
-        public static event Action<Database> DatabaseDefaults;
 
         private static void Load(Record record)
         {
