@@ -235,8 +235,8 @@ namespace Autodesk.Civil.DatabaseServices
         internal ObjectIdCollection Views = new ObjectIdCollection();
         public ObjectId NetworkId { get; internal set; }
         public ObjectId RefAlignmentId { get; set; }
-        public Point3d StartPoint { get; set; }
-        public Point3d EndPoint { get; set; }
+        public new Point3d StartPoint { get; set; }
+        public new Point3d EndPoint { get; set; }
         public double InnerDiameterOrWidth { get; set; }
         public double StartStation => RefAlignmentId.IsNull ? throw new CivilException("Retrieve attribute failed.") : _startStation;
         public double EndStation => RefAlignmentId.IsNull ? throw new CivilException("Retrieve attribute failed.") : _endStation;

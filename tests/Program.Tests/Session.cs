@@ -16,7 +16,7 @@ namespace Program.Tests
         public Database Database => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
 
         public static string Drawing(string name) =>
-            Path.Combine(Path.GetDirectoryName(typeof(Session).Assembly.Location), "drawings", name);
+            Path.Combine(Path.GetDirectoryName(new System.Uri(typeof(Session).Assembly.CodeBase).LocalPath), "drawings", name);
 
         /// <summary>Opens the drawing, loads the plug-ins, then runs the input lines as commands and answers.</summary>
         public static Session Run(string drawing, Assembly[] plugins, params string[] input)

@@ -1,0 +1,167 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Autodesk.Civil;
+using Autodesk.Civil.DatabaseServices;
+using Autodesk.Civil.DatabaseServices.Styles;
+using Autodesk.Civil.Settings;
+using ClassLibrarySOLTENIX;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class SoltenixTests
+    {
+        /// <summary>A new host session: the plug-in's statics start empty, as in a new process.</summary>
+        private static Session Run(string drawing, params string[] input)
+        {
+            Utilities.newProf = null;
+            Utilities.profileView = null;
+            return Session.Run(drawing, new[] { typeof(Utilities).Assembly }, input);
+        }
+
+        private static string Temp(string content)
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, content);
+            return path;
+        }
+
+        private static double[][] Pvis(Session s, string name = "Invert Level Profile") =>
+            s.Named<Profile>(name).PVIs.Select(p => new[] { p.Station, Math.Round(p.Elevation, 6) }).ToArray();
+
+        [Fact]
+        public void LoadBuildsBothTableStylesWithTheirColumns()
+        {
+            var s = Run("pipes.txt");
+            var one = s.Named<TableStyle>("Table Style 01");
+            var two = s.Named<TableStyle>("Table Style 02");
+            Assert.Equal(new[] { "Number", "PT", "Chainage", "Easting", "Northing", "Bearing", "Radius", "A.Value", "Deflection.Angle" },
+                Enumerable.Range(0, one.ColumnStyles.Count).Select(i => one.ColumnStyles[i].HeaderStringFormatted));
+            Assert.Equal(new[] { "Number", "PT", "Chainage", "Easting", "Northing", "Length", "Bearing", "Spiral Offset" },
+                Enumerable.Range(0, two.ColumnStyles.Count).Select(i => two.ColumnStyles[i].HeaderStringFormatted));
+            Assert.Equal(3, one.SortingColumn);
+            Assert.Equal("Alignment Geometry For <[Name(CP)]>", two.Title);
+            var bearing = (SegmentColumnStyle)one.ColumnStyles[5];
+            Assert.Equal("<[Chord Direction(Udeg|FDMSdSp|MB|P4|RN|DSn|CU|AP|EN|DZY|OF)]>", bearing.GetContentStringFormatted(TableSegmentDataType.CurveSegment));
+            Assert.Equal("", bearing.GetContentStringFormatted(TableSegmentDataType.SpiralSegment));
+            Assert.Equal(SlopeFormatType.OneInN, s.All<SettingsAmbient>().Single().Slope.Format.Value);
+        }
+
+        [Fact]
+        public void LoadBuildsTheDepthToInvertBandStyle()
+        {
+            var s = Run("pipes.txt");
+            var band = s.Named<ProfileDataBandStyle>("Depth To Invert");
+            Assert.Equal(BandTitleBoxPosition.Outside, band.TextBoxPosition);
+            string[] Texts(Autodesk.AutoCAD.DatabaseServices.ObjectId id) =>
+                ((LabelStyle)id.GetObject(0)).GetComponents(LabelStyleComponentType.Text)
+                .Select(c => ((LabelStyleTextComponent)c.GetObject(0)).Text.Contents.Value).ToArray();
+            Assert.Equal(new[] { "Depth To Invert" }, Texts(band.TitleTextLabelStyleId));
+            var depth = new[] { "<[Profile1 Elevation Minus Profile2 Elevation(Um|P2|RN|AP|GC|UN|Sn|OF)]>" };
+            Assert.Equal(depth, Texts(band.MajorIncrementLabelStyleId));
+            Assert.Equal(depth, Texts(band.MinorIncrementLabelStyleId));
+            Assert.Equal(depth, Texts(band.HGPLabelStyleId));
+            Assert.Empty(Texts(band.StationEquationLabelStyleId));
+            Assert.Empty(Texts(band.IncrementalDistanceLabelStyleId));
+            Assert.Empty(Texts(band.VGPLabelStyleId));
+        }
+
+        [Fact]
+        public void TheStyleCommandsAndALaterLoadAddNothingToADrawingThatHasTheStyles()
+        {
+            var saved = Path.GetTempFileName();
+            Run("pipes.txt", "SAVEAS " + saved);
+            var s = Run(saved, "AddAlignmentTableStyle", "CreateBand");
+            Assert.DoesNotContain("Created", s.Output);
+            Assert.Equal(2, s.All<TableStyle>().Length);
+            Assert.Single(s.All<ProfileDataBandStyle>());
+        }
+
+        [Fact]
+        public void ADrawingOpenedLaterGetsTheStylesButKeepsItsSlopeFormat()
+        {
+            var s = Run("pipes.txt", "OPEN " + Session.Drawing("pressure.txt"));
+            Assert.EndsWith("pressure.txt", s.Database.Filename);
+            Assert.Equal(2, s.All<TableStyle>().Length);
+            Assert.Single(s.All<ProfileDataBandStyle>());
+            Assert.Equal(SlopeFormatType.Percent, s.All<SettingsAmbient>().Single().Slope.Format.Value);
+        }
+
+        [Fact]
+        public void InsertDepthToInvertBandBuildsTheInvertProfileFromGravityPipesAndAddsTheBand()
+        {
+            var s = Run("pipes.txt", "InsertDepthToInvertBand", "PV1", "Ground");
+            Assert.Equal(new[] { new[] { 0, 10.35 }, new[] { 48, 9.95 }, new[] { 52, 9.85 }, new[] { 100, 9.45 } }, Pvis(s));
+            var band = s.Named<ProfileView>("PV1").Bands.GetBottomBandItems().Single();
+            Assert.Equal(s.Named<ProfileDataBandStyle>("Depth To Invert").ObjectId, band.BandStyleId);
+            Assert.Equal(s.Named<Profile>("Ground").ObjectId, band.Profile1Id);
+            Assert.Equal(s.Named<Profile>("Invert Level Profile").ObjectId, band.Profile2Id);
+            Assert.Equal(new double[] { 0, 100, 10 }, new[] { band.Gap, band.MajorInterval, band.MinorInterval });
+            Assert.True(band.ShowLabels);
+        }
+
+        [Fact]
+        public void InsertDepthToInvertBandTakesOnlyThePressurePipesDrawnInThePickedView()
+        {
+            var s = Run("pressure.txt", "InsertDepthToInvertBand", "PV1", "Ground");
+            Assert.Equal(new[] { new[] { 0, 17.9 }, new[] { 30, 17.4 }, new[] { 35, 17.3 }, new[] { 80, 16.9 } }, Pvis(s));
+            Assert.Single(s.Named<ProfileView>("PV1").Bands.GetBottomBandItems());
+        }
+
+        [Fact]
+        public void AnInvertProfileThatHasPvisIsReusedAsItIs()
+        {
+            var drawing = Temp(File.ReadAllText(Session.Drawing("pipes.txt")) +
+                "Profile id=50 name=\"Invert Level Profile\" alignment=10 pvis=0,1;100,2\n");
+            var s = Run(drawing, "InsertDepthToInvertBand", "PV1", "Ground");
+            Assert.Equal(new[] { new[] { 0, 1.0 }, new[] { 100, 2.0 } }, Pvis(s));
+            Assert.Single(s.All<Profile>(), p => p.Name == "Invert Level Profile");
+        }
+
+        [Fact]
+        public void CancellingEitherPromptOrPickingAViewWithoutPipesChangesNothing()
+        {
+            foreach (var input in new[] { new[] { "InsertDepthToInvertBand", "" }, new[] { "InsertDepthToInvertBand", "PV1", "" } })
+            {
+                var s = Run("pipes.txt", input);
+                Assert.DoesNotContain(s.All<Profile>(), p => p.Name == "Invert Level Profile");
+                Assert.Empty(s.Named<ProfileView>("PV1").Bands.GetBottomBandItems());
+            }
+            var noPipes = Run("pressure.txt", "InsertDepthToInvertBand", "PV2", "Ground");
+            Assert.Contains("Unknown command \"GROUND\"", noPipes.Output);
+            Assert.Empty(noPipes.Named<ProfileView>("PV2").Bands.GetBottomBandItems());
+        }
+
+        [Fact]
+        public void UpdateProfileRewritesTheElevationsByPosition()
+        {
+            var saved = Path.GetTempFileName();
+            Run("pipes.txt", "InsertDepthToInvertBand", "PV1", "Ground", "SAVEAS " + saved);
+            var s = Run(Temp(File.ReadAllText(saved).Replace("end=100,0,9.6", "end=100,0,9.2")), "UpdateProfile", "PV1");
+            Assert.Equal(new[] { new[] { 0, 10.35 }, new[] { 48, 9.95 }, new[] { 52, 9.85 }, new[] { 100, 9.05 } }, Pvis(s));
+        }
+
+        [Fact]
+        public void APressurePipeWithoutReferenceAlignmentIsReportedAndLeftOut()
+        {
+            var drawing = Temp(File.ReadAllText(Session.Drawing("pressure.txt")).Replace("id=30 alignment=10", "id=30"));
+            var shown = 0;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    shown++;
+                    form.Close();
+                }
+            };
+            timer.Start();
+            var s = Run(drawing, "InsertDepthToInvertBand", "PV1", "Ground");
+            timer.Dispose();
+            Assert.Equal(1, shown);
+            Assert.Equal(new[] { new[] { 35, 17.3 }, new[] { 80, 16.9 } }, Pvis(s));
+        }
+    }
+}
