@@ -184,9 +184,6 @@ namespace Autodesk.Consulting.C3D.Barriers
                         var polyline = alignment.GetPolyline();
 
                         var surfaceIdCollection = civilDoc.GetSurfaceIds();
-                        // Indexing the second and first ids throws when the drawing has fewer than
-                        // two surfaces, which ends creation through the catch below.
-                        var tinSurface = surfaceIdCollection[1];
                         var surface = surfaceIdCollection[0].GetObject(OpenMode.ForRead) as Surface;
 
                         //Check if any surfaces have a 'barr' in the name

@@ -234,7 +234,8 @@ namespace StandIn
             var lines = new List<string> { "# Stand-in drawing, written by SAVEAS" };
             foreach (var obj in db.Objects)
             {
-                if (obj is SymbolTable || obj.ObjectId == db.CurrentSpaceId)
+                // A 3D polyline's vertex objects are written as its points.
+                if (obj is SymbolTable || obj is PolylineVertex3d || obj.ObjectId == db.CurrentSpaceId)
                     continue;
                 var record = new Record(obj.GetType().Name, db);
                 record.Set("id", obj.Handle.Value);

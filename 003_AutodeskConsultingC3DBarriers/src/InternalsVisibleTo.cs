@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The tests run ProcessBarriers, which the dialog calls, directly.
+[assembly: InternalsVisibleTo("Program.Tests")]
