@@ -196,8 +196,8 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
     private void btnDrip_Click(object sender, EventArgs e)
     {
       // Do a param check
-      Validations check = new Validations(this);  // runs and returns pass / fail in check.Valid
       lblWarnings.Text = "";
+      Validations check = new Validations(this);  // runs and returns pass / fail in check.Valid
 
       if (!check.Valid)
         return;
