@@ -50,28 +50,13 @@ namespace Autodesk.Civil.DatabaseServices
     public abstract class Entity : Autodesk.AutoCAD.DatabaseServices.Curve
     {
         public string Name { get; set; }
-        protected internal override IList<Point3d> Path => new List<Point3d>();
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("name", Name);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Name = record.Get("name");
-            base.Read(record);
-        }
     }
 
     /// <summary>A horizontal alignment made of straight legs through its plan points.</summary>
     public partial class Alignment : Entity
     {
-        internal List<Point3d> Points = new List<Point3d>();
         public double StartingStation { get; set; }
         public double EndingStation => StartingStation + Length;
-        protected internal override IList<Point3d> Path => Points;
 
         public ObjectIdCollection GetProfileIds() => new ObjectIdCollection(
             Database.Objects.OfType<Profile>().Where(p => p.AlignmentId == ObjectId).Select(p => p.ObjectId));
@@ -91,14 +76,12 @@ namespace Autodesk.Civil.DatabaseServices
 
         protected internal override void Write(Record record)
         {
-            record.Set("points", Points);
             record.Set("start", StartingStation);
             base.Write(record);
         }
 
         protected internal override void Read(Record record)
         {
-            Points = record.GetPoints("points").Select(p => new Point3d(p.X, p.Y, 0)).ToList();
             StartingStation = record.GetDouble("start");
             base.Read(record);
         }
@@ -168,26 +151,12 @@ namespace Autodesk.Civil.DatabaseServices
 
         public ObjectIdCollection GetFeatureLineIds() => new ObjectIdCollection(
             Database.Objects.OfType<FeatureLine>().Where(f => f.SiteId == ObjectId).Select(f => f.ObjectId));
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("name", Name);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Name = record.Get("name");
-            base.Read(record);
-        }
     }
 
     /// <summary>A feature line: 3D points, in a site.</summary>
     public partial class FeatureLine : Entity
     {
-        internal List<Point3d> Points = new List<Point3d>();
         public ObjectId SiteId { get; internal set; }
-        protected internal override IList<Point3d> Path => Points;
         public int PointsCount => Points.Count;
 
         public Point3dCollection GetPoints(Autodesk.Civil.FeatureLinePointType type) => new Point3dCollection(Points);
@@ -195,14 +164,12 @@ namespace Autodesk.Civil.DatabaseServices
         protected internal override void Write(Record record)
         {
             record.Set("site", SiteId);
-            record.Set("points", Points);
             base.Write(record);
         }
 
         protected internal override void Read(Record record)
         {
             SiteId = record.GetId("site");
-            Points = record.GetPoints("points");
             base.Read(record);
         }
     }

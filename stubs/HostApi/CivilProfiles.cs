@@ -214,18 +214,6 @@ namespace Autodesk.Civil.DatabaseServices
 
         public ObjectIdCollection GetPipeIds() => new ObjectIdCollection(
             Database.Objects.OfType<Pipe>().Where(p => p.NetworkId == ObjectId).Select(p => p.ObjectId));
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("name", Name);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Name = record.Get("name");
-            base.Read(record);
-        }
     }
 
     /// <summary>A gravity pipe, with its 3D end points and its stations on the reference alignment.</summary>

@@ -90,18 +90,6 @@ namespace Autodesk.Civil.DatabaseServices.Styles
     public abstract class StyleBase : DBObject
     {
         public string Name { get; set; }
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("name", Name);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Name = record.Get("name");
-            base.Read(record);
-        }
     }
 
     public class ProfileStyle : StyleBase { }
@@ -370,7 +358,6 @@ namespace Autodesk.Civil.DatabaseServices.Styles
 
         protected internal override void Write(Record record)
         {
-            record.Set("name", Name);
             record.Set("type", Type);
             record.Set("anchor", General.AnchorLocation.Value);
             record.Set("contents", Text.Contents.Value);
@@ -383,7 +370,6 @@ namespace Autodesk.Civil.DatabaseServices.Styles
 
         protected internal override void Read(Record record)
         {
-            Name = record.Get("name");
             Type = record.GetEnum("type", LabelStyleComponentType.Text);
             General.AnchorLocation.Value = record.GetEnum("anchor", AnchorPointType.TopLeft);
             Text.Contents.Value = record.Get("contents") ?? Text.Contents.Value;

@@ -10,8 +10,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public abstract partial class Curve : Entity
     {
-        /// <summary>The points the curve runs through, in order.</summary>
-        protected internal abstract IList<Point3d> Path { get; }
+        internal List<Point3d> Points = new List<Point3d>();
+
+        /// <summary>The points the curve runs through, in order; a closed curve returns to its first.</summary>
+        protected internal virtual IList<Point3d> Path => Closed && Points.Count > 1 ? Points.Concat(new[] { Points[0] }).ToList() : Points;
 
         public Point3d StartPoint => Path[0];
         public Point3d EndPoint => Path[Path.Count - 1];
@@ -76,6 +78,24 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Vector3d GetFirstDerivative(Point3d point) => GetFirstDerivative(GetParameterAtPoint(point));
         public Point3d GetClosestPointTo(Point3d point, bool extend) => GetPointAtParameter(GetParameterAtPoint(point));
         public double Length => GetDistanceAtParameter(EndParam);
+
+        public override void TransformBy(Matrix3d transform) => Points = Points.Select(p => p.TransformBy(transform)).ToList();
+
+        protected internal override void Write(Record record)
+        {
+            if (Points.Count > 0)
+                record.Set("points", Points);
+            if (Closed)
+                record.Set("closed", Closed);
+            base.Write(record);
+        }
+
+        protected internal override void Read(Record record)
+        {
+            Points = record.GetPoints("points");
+            Closed = record.GetBool("closed");
+            base.Read(record);
+        }
     }
 
     public class PolylineVertex3d : Entity
@@ -101,7 +121,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>A 3D polyline; its vertices are objects of their own, appended in order.</summary>
     public partial class Polyline3d : Curve
     {
-        internal List<Point3d> Points = new List<Point3d>();
         public Polyline3d() { }
         public Polyline3d(Poly3dType type, Point3dCollection vertices, bool closed)
         {
@@ -109,28 +128,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Closed = closed;
         }
 
-        protected internal override IList<Point3d> Path => Closed && Points.Count > 1 ? Points.Concat(new[] { Points[0] }).ToList() : Points;
-
         public ObjectId AppendVertex(PolylineVertex3d vertex)
         {
             Points.Add(vertex.Position);
             return Database?.Add(vertex) ?? ObjectId.Null;
-        }
-
-        public override void TransformBy(Matrix3d transform) => Points = Points.Select(p => p.TransformBy(transform)).ToList();
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("points", Points);
-            record.Set("closed", Closed);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Points = record.GetPoints("points");
-            Closed = record.GetBool("closed");
-            base.Read(record);
         }
     }
 
@@ -139,33 +140,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
     /// <summary>A lightweight polyline: 2D vertices in a plane at Elevation.</summary>
     public partial class Polyline : Curve
     {
-        internal List<Point3d> Points = new List<Point3d>();
         public double Elevation { get; set; }
         public int NumberOfVertices => Points.Count;
-
-        protected internal override IList<Point3d> Path => Closed && Points.Count > 1 ? Points.Concat(new[] { Points[0] }).ToList() : Points;
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) =>
             Points.Insert(index, new Point3d(pt.X, pt.Y, Elevation));
 
         public Point2d GetPoint2dAt(int index) => new Point2d(Points[index].X, Points[index].Y);
         public Point3d GetPoint3dAt(int index) => Points[index];
-
-        public override void TransformBy(Matrix3d transform) => Points = Points.Select(p => p.TransformBy(transform)).ToList();
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("points", Points);
-            record.Set("closed", Closed);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Points = record.GetPoints("points");
-            Closed = record.GetBool("closed");
-            base.Read(record);
-        }
     }
 
     public partial class Circle : Curve

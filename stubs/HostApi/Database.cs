@@ -100,9 +100,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return section == null ? null : new ResultBuffer(section.ToArray());
         }
 
+        /// <summary>A settable Name, which every named kind of object writes as "name".</summary>
+        private System.Reflection.PropertyInfo NameProperty =>
+            GetType().GetProperty("Name", typeof(string)) is var p && p != null && p.CanWrite ? p : null;
+
         /// <summary>Writes this object's own fields to a drawing record.</summary>
         protected internal virtual void Write(Record record)
         {
+            record.Set("name", NameProperty?.GetValue(this));
             if (_xdata.Count > 0)
                 record.Set("xdata", string.Join("|", _xdata.Select(t => t.TypeCode + ":" + Record.Format(t.Value))));
         }
@@ -110,6 +115,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Reads this object's own fields from a drawing record.</summary>
         protected internal virtual void Read(Record record)
         {
+            NameProperty?.SetValue(this, record.Get("name"));
             var xdata = record.Get("xdata");
             if (xdata != null)
                 _xdata = xdata.Split('|').Select(TypedValue.Parse).ToList();
@@ -271,18 +277,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract class SymbolTableRecord : DBObject
     {
         public string Name { get; set; }
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("name", Name);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Name = record.Get("name");
-            base.Read(record);
-        }
     }
 
     public abstract class SymbolTable : DBObject, IEnumerable<ObjectId>
