@@ -87,7 +87,7 @@ namespace StandIn
         public override string ToString()
         {
             var sb = new StringBuilder(Kind);
-            foreach (var field in _fields)
+            foreach (var field in _fields.OrderBy(f => f.Key == "id" ? 0 : f.Key == "name" ? 1 : 2))
                 sb.Append(' ').Append(field.Key).Append('=').Append(Quote(field.Value));
             return sb.ToString();
         }
