@@ -148,9 +148,6 @@ namespace Autodesk.Civil.DatabaseServices
             var site = new Site { Name = name };
             return civilDocument.Database.Add(site);
         }
-
-        public ObjectIdCollection GetFeatureLineIds() => new ObjectIdCollection(
-            Database.Objects.OfType<FeatureLine>().Where(f => f.SiteId == ObjectId).Select(f => f.ObjectId));
     }
 
     /// <summary>A feature line: 3D points, in a site.</summary>

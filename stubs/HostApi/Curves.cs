@@ -17,7 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d StartPoint => Path[0];
         public Point3d EndPoint => Path[Path.Count - 1];
-        public double StartParam => 0;
         public double EndParam => Path.Count - 1;
         public virtual bool Closed { get; set; }
 
@@ -51,8 +50,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 distance += Path[i].DistanceTo(Path[i + 1]) * Math.Min(1, value - i);
             return distance;
         }
-
-        public double GetDistAtPoint(Point3d point) => GetDistanceAtParameter(GetParameterAtPoint(point));
 
         public double GetParameterAtDistance(double dist)
         {
@@ -137,17 +134,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum Poly3dType { SimplePoly = 0 }
 
-    /// <summary>A lightweight polyline: 2D vertices in a plane at Elevation.</summary>
+    /// <summary>A lightweight polyline: 2D vertices in the XY plane.</summary>
     public partial class Polyline : Curve
     {
-        public double Elevation { get; set; }
-        public int NumberOfVertices => Points.Count;
-
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth) =>
-            Points.Insert(index, new Point3d(pt.X, pt.Y, Elevation));
-
-        public Point2d GetPoint2dAt(int index) => new Point2d(Points[index].X, Points[index].Y);
-        public Point3d GetPoint3dAt(int index) => Points[index];
+            Points.Insert(index, new Point3d(pt.X, pt.Y, 0));
     }
 
     public partial class Circle : Curve

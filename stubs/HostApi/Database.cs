@@ -60,9 +60,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Handle Handle => new Handle(HandleValue);
         public ObjectId OwnerId { get; internal set; }
         public bool IsErased { get; private set; }
-        public bool IsWriteEnabled => true;
         public void UpgradeOpen() { }
-        public void DowngradeOpen() { }
         public void Erase() => Erase(true);
         public void Erase(bool erasing) { IsErased = erasing; }
         public virtual void Dispose() { }
@@ -136,7 +134,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, (short)ColorIndex);
             set => ColorIndex = value.ColorIndex;
         }
-        public ObjectId BlockId => OwnerId;
         public virtual void TransformBy(Matrix3d transform) { }
 
         protected internal override void Write(Record record)
@@ -177,9 +174,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Filename { get; internal set; }
         public void Dispose() { }
 
-        /// <summary>Makes the object database-resident and gives it a handle.</summary>
-        public ObjectId AddDBObject(DBObject obj) => Add(obj);
-
         internal ObjectId Add(DBObject obj, long handle = 0)
         {
             if (obj.Database == this)
@@ -197,9 +191,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>Every live object, in handle order.</summary>
         internal IEnumerable<DBObject> Objects => _objects.Values.Where(o => !o.IsErased).ToList();
-
-        public ObjectId GetObjectId(bool createIfNotFound, Handle objHandle, int identifier) =>
-            Find(objHandle.Value) == null ? ObjectId.Null : new ObjectId(this, objHandle.Value);
 
         internal Dictionary<long, DBObject> Table => new Dictionary<long, DBObject>(_objects);
 
@@ -224,9 +215,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _database.Transactions.Add(tr);
             return tr;
         }
-        public Transaction StartOpenCloseTransaction() => StartTransaction();
-        public Transaction TopTransaction => _database.Transactions.LastOrDefault();
-        public int NumberOfActiveTransactions => _database.Transactions.Count;
         public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode);
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => _database.Add(obj);
     }
@@ -315,7 +303,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class BlockTableRecord : SymbolTableRecord, IEnumerable<ObjectId>
     {
         public const string ModelSpace = "*Model_Space";
-        public const string PaperSpace = "*Paper_Space";
         internal List<ObjectId> Entities = new List<ObjectId>();
 
         public ObjectId AppendEntity(Entity entity)
