@@ -22,11 +22,14 @@ namespace StandIn
         /// <summary>Closes every document and forgets the handlers plug-ins added, for a new session.</summary>
         public static void NewSession() => Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.Reset();
 
-        /// <summary>Reads the next input line and echoes it, so a transcript reads as a session.</summary>
+        /// <summary>Reads the next input line; input not typed at a terminal is echoed, so a transcript reads as a session.</summary>
         public static string ReadLine()
         {
             var line = In.ReadLine();
-            Out.WriteLine(line ?? "");
+            if (In != Console.In || Console.IsInputRedirected)
+                Out.WriteLine(line ?? "");
+            else if (line == null)
+                Out.WriteLine();
             return line;
         }
     }
