@@ -112,10 +112,8 @@ namespace ClassLibrarySOLTENIX
                         }
                         if (existingAlignmentTableStyle.Name == "Table Style 01")
                         {
-                            // This return leaves the whole method, not just this region. If "Table
-                            // Style 01" already exists, "Table Style 02" is neither checked nor
-                            // created in this call.
-                            return;
+                            // Leaves only this region: "Table Style 02" is still looked for below.
+                            goto TableStyle02;
 
                         }
                     }
@@ -251,7 +249,7 @@ namespace ClassLibrarySOLTENIX
                         MessageBox.Show(ex.Message);
                     }
                     // This commit happens only when "Table Style 01" was not found and was built
-                    // here. When it was found, the return above disposes the transaction without
+                    // here. When it was found, the goto above disposes the transaction without
                     // committing.
                     tr.Commit();
 
@@ -260,6 +258,7 @@ namespace ClassLibrarySOLTENIX
                 aeditor.WriteMessage("Created Table Style: 'Table Style 01'");
 
                 #region Table Style 02
+                TableStyle02:
 
                 // A separate transaction lets "Table Style 02" be committed on its own, after
                 // "Table Style 01" is already saved.
@@ -674,9 +673,7 @@ namespace ClassLibrarySOLTENIX
                     {
 
                         // Maps station to invert elevation. Because keys are stations, a station
-                        // can occur only once. A pipe whose end shares a station with a pipe
-                        // already added makes Add throw ArgumentException, which is not a
-                        // CivilException.
+                        // shared by two pipe ends gives one entry.
                         var stationElementDict = new Dictionary<double, double>();
                         for (int i = 0; i < pInViewsId.Count; i++)
                         {
@@ -707,8 +704,8 @@ namespace ClassLibrarySOLTENIX
                                     {
                                         // Invert is the pipe elevation minus half the inner
                                         // diameter. For example, 10.50 - 0.30 / 2 = 10.35.
-                                        stationElementDict.Add(pP2.StartStation, pP2.StartElevation - pP2.InnerDiameter / 2);
-                                        stationElementDict.Add(pP2.EndStation, pP2.EndElevation - pP2.InnerDiameter / 2);
+                                        stationElementDict[pP2.StartStation] = pP2.StartElevation - pP2.InnerDiameter / 2;
+                                        stationElementDict[pP2.EndStation] = pP2.EndElevation - pP2.InnerDiameter / 2;
                                     }
                                     catch (Autodesk.Civil.CivilException ex)
                                     {
@@ -995,6 +992,7 @@ namespace ClassLibrarySOLTENIX
                             try
                             {
                                 nProf2 = tr2.GetObject(newInvertLevelProfileId, OpenMode.ForWrite) as Autodesk.Civil.DatabaseServices.Profile;
+                                newProf = nProf2;
                             }
                             catch (Autodesk.Civil.CivilException ex)
                             {
@@ -1012,11 +1010,6 @@ namespace ClassLibrarySOLTENIX
                                     try
                                     {
                                         nProf2.PVIs.AddPVI(orderedStationElementDict.ElementAt(i).Key, orderedStationElementDict.ElementAt(i).Value);
-                                        // newProf is updated only after at least one PVI was
-                                        // added. If the profile already had PVIs, newProf keeps
-                                        // the value from the pressure pass, or from an earlier
-                                        // command run.
-                                        newProf = nProf2;
                                     }
                                     catch (Autodesk.Civil.CivilException ex)
                                     {
@@ -1230,8 +1223,8 @@ namespace ClassLibrarySOLTENIX
                                             {
                                                 try
                                                 {
-                                                    stationElementDict.Add(pP2.StartStation, pP2.StartElevation - pP2.InnerDiameter / 2);
-                                                    stationElementDict.Add(pP2.EndStation, pP2.EndElevation - pP2.InnerDiameter / 2);
+                                                    stationElementDict[pP2.StartStation] = pP2.StartElevation - pP2.InnerDiameter / 2;
+                                                    stationElementDict[pP2.EndStation] = pP2.EndElevation - pP2.InnerDiameter / 2;
     
                                                 }
                                                 catch (Autodesk.Civil.CivilException ex)

@@ -50,6 +50,17 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void LoadBuildsTableStyle02WhenOnlyTableStyle01IsThere()
+        {
+            var s = Run(Temp(File.ReadAllText(Session.Drawing("pipes.txt")) + "TableStyle id=60 name=\"Table Style 01\" title=Kept col0=Number\n"));
+            var one = s.Named<TableStyle>("Table Style 01");
+            Assert.Equal(new object[] { "Kept", 1 }, new object[] { one.Title, one.ColumnStyles.Count });
+            var two = s.Named<TableStyle>("Table Style 02");
+            Assert.Equal(8, two.ColumnStyles.Count);
+            Assert.Equal(3, two.SortingColumn);
+        }
+
+        [Fact]
         public void LoadBuildsTheDepthToInvertBandStyle()
         {
             var s = Run("pipes.txt");
@@ -117,7 +128,24 @@ namespace Program.Tests
                 "Profile id=50 name=\"Invert Level Profile\" alignment=10 pvis=0,1;100,2\n");
             var s = Run(drawing, "InsertDepthToInvertBand", "PV1", "Ground");
             Assert.Equal(new[] { new[] { 0, 1.0 }, new[] { 100, 2.0 } }, Pvis(s));
-            Assert.Single(s.All<Profile>(), p => p.Name == "Invert Level Profile");
+            var band = s.Named<ProfileView>("PV1").Bands.GetBottomBandItems().Single();
+            Assert.Equal(s.Named<Profile>("Ground").ObjectId, band.Profile1Id);
+            Assert.Equal(s.Named<Profile>("Invert Level Profile").ObjectId, band.Profile2Id);
+        }
+
+        [Fact]
+        public void PressurePipesJoinedEndToEndGiveOnePviAtTheSharedStationInBothCommands()
+        {
+            var saved = Path.GetTempFileName();
+            var joined = "Alignment id=10 name=Main points=0,0;120,0\nProfile id=11 name=Ground alignment=10 pvis=0,20;120,21\nProfileView id=12 name=PV1 alignment=10\n" +
+                "PressurePipe id=30 alignment=10 startstation=5 endstation=60 startelevation=18 endelevation=17.5 diameter=0.2\n" +
+                "PressurePipe id=31 alignment=10 startstation=60 endstation=120 startelevation=17.5 endelevation=17 diameter=0.2\n" +
+                "ProfileViewPressurePart id=40 part=30 view=12\nProfileViewPressurePart id=41 part=31 view=12\n";
+            var s = Run(Temp(joined), "InsertDepthToInvertBand", "PV1", "Ground", "SAVEAS " + saved);
+            Assert.Equal(new[] { new[] { 5, 17.9 }, new[] { 60, 17.4 }, new[] { 120, 16.9 } }, Pvis(s));
+            Assert.Single(s.Named<ProfileView>("PV1").Bands.GetBottomBandItems());
+            s = Run(Temp(File.ReadAllText(saved).Replace("endelevation=17 ", "endelevation=16 ")), "UpdateProfile", "PV1");
+            Assert.Equal(new[] { new[] { 5, 17.9 }, new[] { 60, 17.4 }, new[] { 120, 15.9 } }, Pvis(s));
         }
 
         [Fact]
