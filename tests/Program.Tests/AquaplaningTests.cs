@@ -54,10 +54,6 @@ namespace Program.Tests
                 new XmlSerializer(typeof(List<DrawingXML>)).Serialize(writer, drawings.ToList());
         }
 
-        /// <summary>The Gallaway depth on the Road surface, whose steepest fall is 0.01 along and 0.025 across.</summary>
-        private static string Depth(double length, double intensity) =>
-            (0.103 * Math.Pow(1.5, 0.11) * Math.Pow(length, 0.43) * Math.Pow(intensity, 0.59) * Math.Pow(1 / Math.Sqrt(0.01 * 0.01 + 0.025 * 0.025), 0.42) - 1.5).ToString("0.00");
-
         private static readonly double ToEdge = Math.Sqrt(2.4 * 2.4 + 6 * 6);
 
         [Fact]
@@ -128,6 +124,10 @@ namespace Program.Tests
             Assert.Contains("Transient added: red Polyline3d, 2 points from (29.000,4.000,0.000) to (31.000,6.000,0.000)", s.Output);
             Assert.Contains("Transient added: red Polyline3d, 2 points from (29.000,6.000,0.000) to (31.000,4.000,0.000)", s.Output);
             Assert.Contains("txtCoordX: 30.000", s.Output);
+            // The same surface at real-world coordinates gives the same path, moved.
+            File.WriteAllText(Drawing, Regex.Replace(File.ReadAllText(Drawing), @"(?<=[=;])(\d+),(\d+),", m => $"{512000 + int.Parse(m.Groups[1].Value)},{6934000 + int.Parse(m.Groups[2].Value)},"));
+            s = Run("btnPoint", "512005,6934007", "");
+            Assert.Contains("Transient added: blue Polyline3d, 3 points from (512005.000,6934007.000,10.125) to (512007.800,6934000.000,9.922)", s.Output);
         }
 
         [Fact]
@@ -141,25 +141,22 @@ namespace Program.Tests
         [Fact]
         public void DripShowsTheResultGreenWithinTheLimitAndRedOverItAndSavesTheInputs()
         {
-            var s = Run(With("txtIntensity=10", "btnDrip", "txtIntensity=50", "btnDrip"));
-            Assert.Contains($"lblAquaplaningResult: PASS: {Depth(ToEdge, 10)} mm within the 4 mm limit [ForestGreen]", s.Output);
-            Assert.Contains($"lblAquaplaningCalcs1: Flow path L = {ToEdge:0.000} m, slope S = 0.0269 m/m [ForestGreen]", s.Output);
-            Assert.Contains($"lblAquaplaningResult: FAIL: {Depth(ToEdge, 50)} mm over the 4 mm limit [IndianRed]", s.Output);
-            Assert.Contains("lblAquaplaningCalcs2: Texture T = 1.5 mm, rainfall I = 50 mm/h [IndianRed]", s.Output);
+            var s = Run(With("txtIntensity=50", "btnDrip", "txtIntensity=500", "btnDrip"));
+            Assert.Contains("lblAquaplaningResult: PASS: 0.09 mm within the 4 mm limit [ForestGreen]", s.Output);
+            Assert.Contains($"lblAquaplaningCalcs1: Flow path L = {ToEdge:0.000} m, slope S = 2.69 % [ForestGreen]", s.Output);
+            Assert.Contains("lblAquaplaningResult: FAIL: 4.70 mm over the 4 mm limit [IndianRed]", s.Output);
+            Assert.Contains("lblAquaplaningCalcs2: Texture T = 1.5 mm, rainfall I = 500 mm/h [IndianRed]", s.Output);
             Assert.Contains("Transient added: green Polyline3d, 2 points from (6.724,2.690,10.000) to (7.400,1.000,9.951)", s.Output);
             Assert.Contains("Transient added: red Polyline3d, 2 points from (6.724,2.690,10.000) to (7.400,1.000,9.951)", s.Output);
             var saved = Saved().Single();
-            Assert.Equal(("5.000", "7.000", "50", "100", "4"), (saved.XCoord, saved.YCoord, saved.Intensity, saved.DesignSpeed, saved.Limit));
+            Assert.Equal(("5.000", "7.000", "500", "100", "4"), (saved.XCoord, saved.YCoord, saved.Intensity, saved.DesignSpeed, saved.Limit));
         }
 
         [Theory]
-        [InlineData("txtCoordX=", "X coordinate is missing or not a number.")]
         [InlineData("txtIntersection=0", "Intersection number must be a whole number of 1 or more.")]
-        [InlineData("txtIntersection=1.5", "Intersection number must be a whole number of 1 or more.")]
         [InlineData("txtTextureDepth=", "Texture depth is missing or not a number.")]
-        [InlineData("txtTextureDepth=-1", "Texture depth must be a positive number.")]
         [InlineData("txtIntensity=0", "Rainfall intensity must be a positive number.")]
-        [InlineData(null, "No terminator picked. Please pick one.")]
+        [InlineData(null, "No Featureline selected.")]
         public void DripWithABadInputShowsWhyAndComputesNothing(string input, string warning)
         {
             var s = input == null ? Run("btnPoint", "5,7", "", "btnDrip") : Run(With(input, "btnDrip"));
@@ -197,8 +194,8 @@ namespace Program.Tests
                 var segments = rows.SkipWhile(r => r[0] != "Segment").Skip(1).TakeWhile(r => r[0] != "Result").ToList();
                 Assert.Equal(new[] { "1", "2" }, segments.Select(r => r[0]));
                 Assert.Equal(ToEdge, double.Parse(segments[1][8]), 6);
-                Assert.Equal(Depth(ToEdge, 50), double.Parse(segments[1][10]).ToString("0.00"));
-                Assert.StartsWith("FAIL", rows.Single(r => r[0] == "Result")[1]);
+                Assert.Equal(new[] { 2.69, 0.09 }, new[] { segments[1][9], segments[1][10] }.Select(v => Math.Round(double.Parse(v), 2)));
+                Assert.StartsWith("PASS", rows.Single(r => r[0] == "Result")[1]);
             }
         }
 

@@ -35,7 +35,7 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.Data
       {
         double length = Math.Sqrt(Math.Pow(path[i + 1].X - path[i].X, 2) + Math.Pow(path[i + 1].Y - path[i].Y, 2));
         flowPathLength += length;
-        double slope = (path[0].Z - path[i + 1].Z) / flowPathLength;
+        double slope = 100 * (path[0].Z - path[i + 1].Z) / flowPathLength;
         AquaplaneSegments.Add(new AquaplaneSegment
         {
           StartPoint = path[i],
@@ -54,13 +54,13 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.Data
       Result = last.Depth > limit
         ? $"FAIL: {last.Depth:0.00} mm over the {limit} mm limit"
         : $"PASS: {last.Depth:0.00} mm within the {limit} mm limit";
-      Calcs1 = $"Flow path L = {last.FlowPathLength:0.000} m, slope S = {last.Slope:0.0000} m/m";
+      Calcs1 = $"Flow path L = {last.FlowPathLength:0.000} m, slope S = {last.Slope:0.00} %";
       Calcs2 = $"Texture T = {texture} mm, rainfall I = {intensity} mm/h";
     }
 
     /// <summary>
     /// Gallaway: D = 0.103 x T^0.11 x L^0.43 x I^0.59 x (1/S)^0.42 - T, with D and T (texture depth)
-    /// in mm, L in m, I in mm/h and S in m/m. Below 0 the water stays within the texture: 0.
+    /// in mm, L in m, I in mm/h and S in %. Below 0 the water stays within the texture: 0.
     /// </summary>
     private static double Depth(double texture, double length, double intensity, double slope)
     {

@@ -11,7 +11,7 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.Data
     public double Length { get; set; }
     /// <summary>The plan length of the path so far, m.</summary>
     public double FlowPathLength { get; set; }
-    /// <summary>The fall of the path so far over its plan length, m/m.</summary>
+    /// <summary>The fall of the path so far over its plan length, in %.</summary>
     public double Slope { get; set; }
     /// <summary>The water film depth at the leg's end, mm.</summary>
     public double Depth { get; set; }

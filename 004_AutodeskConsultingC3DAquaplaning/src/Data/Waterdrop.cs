@@ -52,7 +52,7 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.Data
         double bestSlope = Tolerance;
         Point3d? next = null;
         bool leaves = false;
-        foreach (Point3d[] t in TrianglesAround(p).Where(t => Weights(t, p).All(w => w > -1e-9)))
+        foreach (Point3d[] t in TrianglesAround(p).Where(t => IsOn(t, p)))
         {
           // Down the triangle: its steepest way down, if that way leads into it
           Vector3d n = t[0].GetVectorTo(t[1]).CrossProduct(t[0].GetVectorTo(t[2]));
@@ -139,6 +139,15 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.Data
     {
       double[] w = Weights(t, p);
       return new Point3d(p.X, p.Y, w[0] * t[0].Z + w[1] * t[1].Z + w[2] * t[2].Z);
+    }
+
+    /// <summary>
+    /// Whether p is in the triangle or on its edge, to within Tolerance in plan, so that rounding
+    /// at real-world coordinates does not leave a point on an edge outside both triangles.
+    /// </summary>
+    private static bool IsOn(Point3d[] t, Point3d p)
+    {
+      return Weights(t, p).All(w => w >= 0) || Enumerable.Range(0, 3).Any(i => PlanDistance(p, t[i], t[(i + 1) % 3]) <= Tolerance);
     }
 
     /// <summary>The barycentric weights of the point's plan position in the triangle.</summary>

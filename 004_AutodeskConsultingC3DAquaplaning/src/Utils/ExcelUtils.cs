@@ -31,7 +31,7 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.Utils
         Row(sheet, row++, "Aquaplaning limit (mm)", form.Limit);
         row++;
         Row(sheet, row++, "Segment", "Start X", "Start Y", "Start Z", "End X", "End Y", "End Z",
-          "Length (m)", "Flow path length (m)", "Slope (m/m)", "Depth (mm)");
+          "Length (m)", "Flow path length (m)", "Slope (%)", "Depth (mm)");
         int number = 1;
         foreach (AquaplaneSegment s in aquaplane.AquaplaneSegments)
         {
