@@ -19,8 +19,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Name => ((BlockTableRecord)BlockTableRecord.GetObject(OpenMode.ForRead)).Name;
 
         /// <summary>The plane's own X axis: the usual rule for a plane given by its normal.</summary>
-        private static Vector3d PlaneX(Vector3d n) =>
-            (Math.Abs(n.X) < 1 / 64.0 && Math.Abs(n.Y) < 1 / 64.0 ? Vector3d.YAxis : Vector3d.ZAxis).CrossProduct(n).GetNormal();
+        private static Vector3d PlaneX(Vector3d n) => n.GetPerpendicularVector();
 
         /// <summary>The insert's X direction: the plane's X axis turned by Rotation.</summary>
         internal Vector3d Direction => PlaneX(Normal).TransformBy(Matrix3d.Rotation(Rotation, Normal, Point3d.Origin));

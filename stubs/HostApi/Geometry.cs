@@ -37,10 +37,11 @@ namespace Autodesk.AutoCAD.Geometry
             var angle = GetAngleTo(v);
             return CrossProduct(v).DotProduct(referenceVector) < 0 ? 2 * Math.PI - angle : angle;
         }
+        /// <summary>The arbitrary-axis rule: Z x this, or Y x this within 1/64 of the Z axis; unit length.</summary>
         public Vector3d GetPerpendicularVector()
         {
-            var other = Math.Abs(X) < 0.9 * Length ? XAxis : YAxis;
-            return CrossProduct(other).GetNormal();
+            var n = GetNormal();
+            return (Math.Abs(n.X) < 1 / 64.0 && Math.Abs(n.Y) < 1 / 64.0 ? YAxis : ZAxis).CrossProduct(n).GetNormal();
         }
         public Vector3d TransformBy(Matrix3d m) => m.Apply(this);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);

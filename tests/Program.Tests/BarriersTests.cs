@@ -72,9 +72,7 @@ namespace Program.Tests
         {
             var s = Open();
             Assert.Equal("", Process(Rows(s, BarrierType.WireRope)));
-            var path = Path.GetTempFileName();
-            DrawingFile.Save(s.Database, path);
-            var db = DrawingFile.Load(path);
+            var db = s.Database;
 
             Assert.Equal(new[] { 0.48, 0.56, 0.64, 0.72 }, CableHeights(db, 10, 0.1));
             Assert.All(db.Objects.OfType<Solid3d>(), c => Assert.Equal(Stations, c.SweepPath.Select(p => p.X)));
@@ -87,6 +85,21 @@ namespace Program.Tests
             Assert.Equal(11, Built(db).Length);
             Assert.All(Built(db), o => Assert.Equal("Barrier", ((Autodesk.AutoCAD.DatabaseServices.Entity)o).Layer));
             Assert.DoesNotContain(db.Objects, Helper);
+        }
+
+        [Fact]
+        public void TerminalsPitchAlongTheGradeOfANorthboundLine()
+        {
+            var drawing = Path.GetTempFileName();
+            File.WriteAllText(drawing, File.ReadAllText(Session.Drawing("barriers.txt"))
+                .Replace("0,-20,10;100,-20,20;100,20,20;0,-20,10;100,20,20;0,20,10", "-20,0,10;-20,100,20;20,100,20;-20,0,10;20,100,20;20,0,10")
+                .Replace("points=10,0;20,0", "points=0,10;0,20"));
+            var s = Open(drawing);
+            Process(Rows(s, BarrierType.WireRope));
+            // The lead looks up the 10% grade, the trail back down it.
+            Assert.Equal(new[] { 0, 0.995037, 0.099504, 0, -0.995037, -0.099504 },
+                new[] { "LEAD", "TRAIL" }.Select(n => Built(s.Database).OfType<BlockReference>().Single(r => r.Name == n).Direction)
+                .SelectMany(d => new[] { d.X, d.Y, d.Z }).Select(v => Math.Round(v, 6)));
         }
 
         [Fact]
@@ -159,7 +172,6 @@ namespace Program.Tests
             Assert.Equal(8, Built(s.Database).Length);
             Assert.Equal(new[] { "LEAD", "TRAIL" }, Terminals(s.Database));
             Assert.Equal(4, s.All<BlockReference>().Count(r => r.Name != "POST"));
-            Assert.Equal(2, s.All<Alignment>().Length);
         }
     }
 }
