@@ -23,47 +23,36 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static DocumentCollection DocumentManager => Core.Application.DocumentManager;
     }
 
-    public enum DocumentLockMode { NotLocked = 0, Write = 4, ProtectedAutoWrite = 20, AutoWrite = 8, Read = 32, ExclusiveWrite = 64 }
+    public enum DocumentLockMode { ProtectedAutoWrite = 20 }
 
     public class DocumentLock : IDisposable
     {
         public void Dispose() { }
     }
 
-    public class DocumentCollectionEventArgs : EventArgs
-    {
-        public DocumentCollectionEventArgs(Document document) { Document = document; }
-        public Document Document { get; }
-    }
+    public class DocumentCollectionEventArgs : EventArgs { }
 
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
 
-    public class DocumentCollection : IEnumerable<Document>
+    public class DocumentCollection
     {
-        private readonly List<Document> _documents = new List<Document>();
         public Document MdiActiveDocument { get; set; }
-        public int Count => _documents.Count;
         public event DocumentCollectionEventHandler DocumentCreated;
 
         /// <summary>Opens a stand-in drawing file and makes it the active document.</summary>
         public Document Open(string fileName)
         {
             var document = new Document(DrawingFile.Load(fileName));
-            _documents.Add(document);
             MdiActiveDocument = document;
-            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs());
             return document;
         }
 
         internal void Reset()
         {
-            _documents.Clear();
             MdiActiveDocument = null;
             DocumentCreated = null;
         }
-
-        public IEnumerator<Document> GetEnumerator() => _documents.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class Document
@@ -89,7 +78,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
 namespace Autodesk.AutoCAD.EditorInput
 {
-    public enum PromptStatus { None = 5000, Modeless = 5027, Other = 5028, OK = 5100, Keyword = -5005, Cancel = -5002, Error = -5001 }
+    public enum PromptStatus { None = 5000, OK = 5100, Cancel = -5002 }
 
     public abstract class PromptOptions
     {
@@ -102,7 +91,6 @@ namespace Autodesk.AutoCAD.EditorInput
         internal readonly List<KeyValuePair<Type, bool>> AllowedClasses = new List<KeyValuePair<Type, bool>>();
         internal string RejectMessage = "";
         public PromptEntityOptions(string message) : base(message) { }
-        public bool AllowNone { get; set; }
         public void SetRejectMessage(string message) { RejectMessage = message; }
         public void AddAllowedClass(Type type, bool exactMatch) => AllowedClasses.Add(new KeyValuePair<Type, bool>(type, exactMatch));
     }
@@ -155,7 +143,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 WriteMessage(options.Message);
                 var line = HostIO.ReadLine()?.Trim();
                 if (string.IsNullOrEmpty(line))
-                    return new PromptEntityResult(options.AllowNone && line != null ? PromptStatus.None : PromptStatus.Cancel, ObjectId.Null, Point3d.Origin);
+                    return new PromptEntityResult(PromptStatus.Cancel, ObjectId.Null, Point3d.Origin);
                 var at = line.IndexOf('@');
                 var key = (at < 0 ? line : line.Substring(0, at)).Trim();
                 var picked = at < 0 ? Point3d.Origin : StandIn.Record.ParsePoint(line.Substring(at + 1).Trim());
@@ -176,8 +164,6 @@ namespace Autodesk.AutoCAD.EditorInput
             }
         }
 
-        public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
-
         /// <summary>Reads "x,y[,z]". An empty line gives None where allowed, else Cancel.</summary>
         public PromptPointResult GetPoint(PromptPointOptions options)
         {
@@ -197,7 +183,5 @@ namespace Autodesk.AutoCAD.EditorInput
                 }
             }
         }
-
-        public PromptPointResult GetPoint(string message) => GetPoint(new PromptPointOptions(message));
     }
 }

@@ -56,7 +56,6 @@ namespace Autodesk.Civil.DatabaseServices
     public partial class Alignment : Entity
     {
         public double StartingStation { get; set; }
-        public double EndingStation => StartingStation + Length;
 
         public ObjectIdCollection GetProfileIds() => new ObjectIdCollection(
             Database.Objects.OfType<Profile>().Where(p => p.AlignmentId == ObjectId).Select(p => p.ObjectId));
@@ -174,5 +173,5 @@ namespace Autodesk.Civil.DatabaseServices
 
 namespace Autodesk.Civil
 {
-    public enum FeatureLinePointType { PIPoint = 1, ElevationPoint = 2, AllPoints = 3 }
+    public enum FeatureLinePointType { AllPoints = 3 }
 }

@@ -28,7 +28,6 @@ namespace Autodesk.Civil.DatabaseServices
     {
         internal List<ProfilePVI> Items = new List<ProfilePVI>();
         public int Count => Items.Count;
-        public ProfilePVI this[int index] => Items[index];
 
         public ProfilePVI AddPVI(double station, double elevation)
         {
@@ -48,7 +47,6 @@ namespace Autodesk.Civil.DatabaseServices
     {
         public ProfilePVICollection PVIs { get; private set; } = new ProfilePVICollection();
         public ObjectId AlignmentId { get; internal set; }
-        public ObjectId StyleId { get; set; }
         public double StartingStation => PVIs.Count == 0 ? 0 : PVIs.Items.First().Station;
         public double EndingStation => PVIs.Count == 0 ? 0 : PVIs.Items.Last().Station;
 
@@ -56,7 +54,7 @@ namespace Autodesk.Civil.DatabaseServices
         public static ObjectId CreateByLayout(string profileName, ObjectId alignmentId, ObjectId layerId, ObjectId styleId, ObjectId labelSetId)
         {
             var alignment = (Alignment)alignmentId.GetObject(OpenMode.ForRead);
-            var profile = new Profile { Name = profileName, AlignmentId = alignmentId, StyleId = styleId, Layer = ((LayerTableRecord)layerId.GetObject(OpenMode.ForRead)).Name };
+            var profile = new Profile { Name = profileName, AlignmentId = alignmentId, Layer = ((LayerTableRecord)layerId.GetObject(OpenMode.ForRead)).Name };
             return ((BlockTableRecord)alignment.OwnerId.GetObject(OpenMode.ForWrite)).AppendEntity(profile);
         }
 
@@ -91,8 +89,6 @@ namespace Autodesk.Civil.DatabaseServices
     public class ProfileViewBandItemCollection : IEnumerable<ProfileViewBandItem>
     {
         internal List<ProfileViewBandItem> Items = new List<ProfileViewBandItem>();
-        public int Count => Items.Count;
-        public ProfileViewBandItem this[int index] => Items[index];
         public void Add(ObjectId bandStyleId) => Items.Add(new ProfileViewBandItem { BandStyleId = bandStyleId });
         public IEnumerator<ProfileViewBandItem> GetEnumerator() => Items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -11,13 +11,13 @@ using StandIn;
 
 namespace Autodesk.Civil
 {
-    public enum SlopeFormatType { Percent = 1, Decimal = 2, OneInN = 5 }
+    public enum SlopeFormatType { Percent = 1, OneInN = 5 }
     public enum TableSegmentDataType { RadiusAndTangentSegment = 1, CurveSegment = 2, SpiralSegment = 3 }
-    public enum LabelStyleComponentType { Text = 1, Line = 2, Block = 3 }
-    public enum AnchorPointType { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
-    public enum LabelTextAttachmentType { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight }
+    public enum LabelStyleComponentType { Text = 1 }
+    public enum AnchorPointType { TopLeft, MiddleLeft = 3, BottomLeft = 6 }
+    public enum LabelTextAttachmentType { TopLeft, MiddleLeft = 3, MiddleCenter }
     public enum BandTitleBoxPosition { Inside, Outside }
-    public enum BandTitleTextLocation { Left, Center, Right }
+    public enum BandTitleTextLocation { Left, Center }
 }
 
 namespace Autodesk.Civil.ApplicationServices
@@ -157,7 +157,6 @@ namespace Autodesk.Civil.DatabaseServices.Styles
     {
         internal Dictionary<TableSegmentDataType, string> Contents = new Dictionary<TableSegmentDataType, string>();
         public void SetContentStringFormatted(TableSegmentDataType type, string content) => Contents[type] = content;
-        public string GetContentStringFormatted(TableSegmentDataType type) => Contents.TryGetValue(type, out var c) ? c : "";
     }
 
     public class ColumnStyleCollection

@@ -15,8 +15,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>The points the curve runs through, in order; a closed curve returns to its first.</summary>
         protected internal virtual IList<Point3d> Path => Closed && Points.Count > 1 ? Points.Concat(new[] { Points[0] }).ToList() : Points;
 
-        public Point3d StartPoint => Path[0];
-        public Point3d EndPoint => Path[Path.Count - 1];
         public double EndParam => Path.Count - 1;
         public virtual bool Closed { get; set; }
 
@@ -63,8 +61,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return 0;
         }
 
-        public Point3d GetPointAtDist(double value) => GetPointAtParameter(GetParameterAtDistance(value));
-
         /// <summary>The direction of the leg the parameter lies on.</summary>
         public Vector3d GetFirstDerivative(double value)
         {
@@ -97,22 +93,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class PolylineVertex3d : Entity
     {
-        public PolylineVertex3d() { }
         public PolylineVertex3d(Point3d position) { Position = position; }
         public Point3d Position { get; set; }
-        public override void TransformBy(Matrix3d transform) => Position = Position.TransformBy(transform);
-
-        protected internal override void Write(Record record)
-        {
-            record.Set("position", Position);
-            base.Write(record);
-        }
-
-        protected internal override void Read(Record record)
-        {
-            Position = record.GetPoint("position");
-            base.Read(record);
-        }
     }
 
     /// <summary>A 3D polyline; its vertices are objects of their own, appended in order.</summary>
@@ -156,12 +138,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var y = Normal.GetNormal().CrossProduct(x);
                 return Enumerable.Range(0, 37).Select(i => Center + (x * Math.Cos(i * Math.PI / 18) + y * Math.Sin(i * Math.PI / 18)) * Radius).ToList();
             }
-        }
-
-        public override void TransformBy(Matrix3d transform)
-        {
-            Center = Center.TransformBy(transform);
-            Normal = Normal.TransformBy(transform);
         }
 
         protected internal override void Write(Record record)

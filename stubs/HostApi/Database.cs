@@ -8,7 +8,7 @@ using StandIn;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
-    public enum OpenMode { ForRead, ForWrite, ForNotify }
+    public enum OpenMode { ForRead, ForWrite }
 
     public struct Handle
     {
@@ -41,7 +41,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override int GetHashCode() => Handle.Value.GetHashCode();
         public static bool operator ==(ObjectId a, ObjectId b) => a.Equals(b);
         public static bool operator !=(ObjectId a, ObjectId b) => !a.Equals(b);
-        public override string ToString() => IsNull ? "(0)" : "(" + Handle + ")";
     }
 
     public class ObjectIdCollection : List<ObjectId>
@@ -78,7 +77,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ResultBuffer XData
         {
-            get => _xdata.Count == 0 ? null : new ResultBuffer(_xdata.ToArray());
             set
             {
                 // Each application section in the new buffer replaces that application's section.
@@ -123,17 +121,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public abstract class Entity : DBObject
     {
         public string Layer { get; set; } = "0";
-        public ObjectId LayerId
-        {
-            get => Database == null ? ObjectId.Null : ((LayerTable)Database.LayerTableId.GetObject(OpenMode.ForRead))[Layer];
-            set => Layer = ((LayerTableRecord)value.GetObject(OpenMode.ForRead)).Name;
-        }
+        public ObjectId LayerId => Database == null ? ObjectId.Null : ((LayerTable)Database.LayerTableId.GetObject(OpenMode.ForRead))[Layer];
         public int ColorIndex { get; set; } = 256;
-        public Colors.Color Color
-        {
-            get => Colors.Color.FromColorIndex(Colors.ColorMethod.ByAci, (short)ColorIndex);
-            set => ColorIndex = value.ColorIndex;
-        }
         public virtual void TransformBy(Matrix3d transform) { }
 
         protected internal override void Write(Record record)
@@ -149,11 +138,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class Database : IDisposable
+    public class Database
     {
         private readonly SortedDictionary<long, DBObject> _objects = new SortedDictionary<long, DBObject>();
         private long _nextHandle = 1;
-        internal readonly List<Transaction> Transactions = new List<Transaction>();
 
         public Database()
         {
@@ -172,7 +160,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId RegAppTableId { get; }
         public ObjectId CurrentSpaceId => ((BlockTable)BlockTableId.GetObject(OpenMode.ForRead))[BlockTableRecord.ModelSpace];
         public string Filename { get; internal set; }
-        public void Dispose() { }
 
         internal ObjectId Add(DBObject obj, long handle = 0)
         {
@@ -209,14 +196,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private readonly Database _database;
         internal TransactionManager(Database database) { _database = database; }
-        public Transaction StartTransaction()
-        {
-            var tr = new Transaction(_database);
-            _database.Transactions.Add(tr);
-            return tr;
-        }
+        public Transaction StartTransaction() => new Transaction(_database);
         public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode);
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) => _database.Add(obj);
     }
 
     /// <summary>
@@ -235,31 +216,22 @@ namespace Autodesk.AutoCAD.DatabaseServices
             _snapshot = new Snapshot(database);
         }
 
-        public TransactionManager TransactionManager => _database.TransactionManager;
         public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.GetObject(mode, openErased);
         public void AddNewlyCreatedDBObject(DBObject obj, bool add)
         {
             if (add)
                 _database.Add(obj);
         }
 
-        public void Commit()
-        {
-            _done = true;
-            _database.Transactions.Remove(this);
-        }
+        public void Commit() => _done = true;
 
-        public void Abort()
+        public void Dispose()
         {
             if (_done)
                 return;
             _done = true;
             _snapshot.Restore();
-            _database.Transactions.Remove(this);
         }
-
-        public void Dispose() => Abort();
     }
 
     public abstract class SymbolTableRecord : DBObject
@@ -267,7 +239,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Name { get; set; }
     }
 
-    public abstract class SymbolTable : DBObject, IEnumerable<ObjectId>
+    public abstract class SymbolTable : DBObject
     {
         internal List<ObjectId> Records = new List<ObjectId>();
 
@@ -289,9 +261,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Records.Add(id);
             return id;
         }
-
-        public IEnumerator<ObjectId> GetEnumerator() => Live.Select(r => r.ObjectId).ToList().GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class BlockTable : SymbolTable { }
@@ -324,12 +293,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum DxfCode : short
     {
-        Text = 1,
         ExtendedDataAsciiString = 1000,
         ExtendedDataRegAppName = 1001,
-        ExtendedDataReal = 1040,
-        ExtendedDataInteger16 = 1070,
-        ExtendedDataInteger32 = 1071,
     }
 
     public struct TypedValue
@@ -341,27 +306,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal static TypedValue Parse(string text)
         {
             var colon = text.IndexOf(':');
-            var code = short.Parse(text.Substring(0, colon));
-            var value = text.Substring(colon + 1);
-            switch (code)
-            {
-                case 1040: return new TypedValue(code, Record.ParseDouble(value));
-                case 1070: return new TypedValue(code, short.Parse(value));
-                case 1071: return new TypedValue(code, int.Parse(value));
-                default: return new TypedValue(code, value);
-            }
+            return new TypedValue(short.Parse(text.Substring(0, colon)), text.Substring(colon + 1));
         }
     }
 
-    public class ResultBuffer : IEnumerable<TypedValue>, IDisposable
+    public class ResultBuffer
     {
         private readonly List<TypedValue> _values;
         public ResultBuffer(params TypedValue[] values) { _values = values.ToList(); }
-        public void Add(TypedValue value) => _values.Add(value);
         public TypedValue[] AsArray() => _values.ToArray();
-        public IEnumerator<TypedValue> GetEnumerator() => _values.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public void Dispose() { }
 
         /// <summary>Splits XData into one list per application, each starting with its 1001 name.</summary>
         internal static List<List<TypedValue>> Sections(TypedValue[] values)

@@ -107,9 +107,7 @@ namespace StandIn
                     case '"': sb.Append("\\\""); break;
                     case '\\': sb.Append("\\\\"); break;
                     case '\n': sb.Append("\\n"); break;
-                    case '\r': sb.Append("\\r"); break;
                     case '\v': sb.Append("\\v"); break;
-                    case '\t': sb.Append("\\t"); break;
                     default: sb.Append(c); break;
                 }
             }
@@ -141,7 +139,7 @@ namespace StandIn
                     if (line[pos] == '\\' && pos + 1 < line.Length)
                     {
                         var c = line[++pos];
-                        sb.Append(c == 'n' ? '\n' : c == 'r' ? '\r' : c == 'v' ? '\v' : c == 't' ? '\t' : c);
+                        sb.Append(c == 'n' ? '\n' : c == 'v' ? '\v' : c);
                     }
                     else
                         sb.Append(line[pos]);

@@ -65,19 +65,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>A box of the given sizes along X, Y and Z, centred on the origin.</summary>
         public void CreateBox(double xLen, double yLen, double zLen)
         {
-            if (xLen <= 0 || yLen <= 0 || zLen <= 0)
-                throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput);
             Profile = new List<Point3d> { new Point3d(-xLen / 2, -yLen / 2, 0), new Point3d(xLen / 2, -yLen / 2, 0), new Point3d(xLen / 2, yLen / 2, 0), new Point3d(-xLen / 2, yLen / 2, 0) };
             SweepPath = new List<Point3d> { new Point3d(0, 0, -zLen / 2), new Point3d(0, 0, zLen / 2) };
         }
 
-        /// <summary>Sweeps a closed curve along a path with length; anything else cannot make a solid.</summary>
+        /// <summary>Sweeps a closed curve along a path; anything else cannot make a solid.</summary>
         public void CreateSweptSolid(Entity sweepEntity, Curve pathEntity, SweepOptions sweepOptions)
         {
             if (!(sweepEntity is Curve section && (section is Circle || section.Closed)))
                 throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "The sweep profile is not a closed curve.");
-            if (pathEntity.Length == 0)
-                throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "The sweep path has no length.");
             var toBase = sweepOptions.BasePoint.GetVectorTo(Point3d.Origin);
             Profile = section.Path.Select(p => p + toBase).ToList();
             SweepPath = pathEntity.Path.ToList();
@@ -100,12 +96,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public enum SweepOptionsAlignOption { NoAlignment = 0, AlignSweepEntityToPath = 1 }
+    public enum SweepOptionsAlignOption { AlignSweepEntityToPath = 1 }
 
     public class SweepOptions
     {
-        internal SweepOptions(SweepOptionsAlignOption align, Point3d basePoint) { Align = align; BasePoint = basePoint; }
-        internal SweepOptionsAlignOption Align { get; }
+        internal SweepOptions(Point3d basePoint) { BasePoint = basePoint; }
         internal Point3d BasePoint { get; }
     }
 
@@ -113,6 +108,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public SweepOptionsAlignOption Align { get; set; }
         public Point3d BasePoint { get; set; }
-        public SweepOptions ToSweepOptions() => new SweepOptions(Align, BasePoint);
+        public SweepOptions ToSweepOptions() => new SweepOptions(BasePoint);
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the host's geometry types: points, vectors and matrices that compute for real.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 
 namespace Autodesk.AutoCAD.Geometry
 {
@@ -10,7 +9,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point2d(double x, double y) { X = x; Y = y; }
         public double X { get; }
         public double Y { get; }
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1})", X, Y);
     }
 
     public struct Vector3d
@@ -45,12 +43,8 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public Vector3d TransformBy(Matrix3d m) => m.Apply(this);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-        public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-        public static Vector3d operator -(Vector3d a) => new Vector3d(-a.X, -a.Y, -a.Z);
         public static Vector3d operator *(Vector3d a, double s) => new Vector3d(a.X * s, a.Y * s, a.Z * s);
-        public static Vector3d operator *(double s, Vector3d a) => a * s;
         public static Vector3d operator /(Vector3d a, double s) => new Vector3d(a.X / s, a.Y / s, a.Z / s);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", X, Y, Z);
     }
 
     public struct Point3d
@@ -63,14 +57,11 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d GetVectorTo(Point3d p) => new Vector3d(p.X - X, p.Y - Y, p.Z - Z);
         public double DistanceTo(Point3d p) => GetVectorTo(p).Length;
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
-        public Point3d Add(Vector3d v) => this + v;
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
-        public static Point3d operator -(Point3d p, Vector3d v) => new Point3d(p.X - v.X, p.Y - v.Y, p.Z - v.Z);
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;
         public static bool operator !=(Point3d a, Point3d b) => !(a == b);
         public override bool Equals(object obj) => obj is Point3d p && p == this;
         public override int GetHashCode() => X.GetHashCode() ^ Y.GetHashCode() ^ Z.GetHashCode();
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", X, Y, Z);
     }
 
     public class Point3dCollection : List<Point3d>
@@ -81,13 +72,7 @@ namespace Autodesk.AutoCAD.Geometry
 
     public struct CoordinateSystem3d
     {
-        public CoordinateSystem3d(Point3d origin, Vector3d xAxis, Vector3d yAxis)
-        {
-            Origin = origin; Xaxis = xAxis; Yaxis = yAxis; Zaxis = xAxis.CrossProduct(yAxis);
-        }
-        public Point3d Origin { get; }
-        public Vector3d Xaxis { get; }
-        public Vector3d Yaxis { get; }
+        public CoordinateSystem3d(Vector3d xAxis, Vector3d yAxis) { Zaxis = xAxis.CrossProduct(yAxis); }
         public Vector3d Zaxis { get; }
     }
 
@@ -131,7 +116,7 @@ namespace Autodesk.AutoCAD.Geometry
         }
 
         public CoordinateSystem3d CoordinateSystem3d =>
-            new CoordinateSystem3d(Point3d.Origin.TransformBy(this), Vector3d.XAxis.TransformBy(this), Vector3d.YAxis.TransformBy(this));
+            new CoordinateSystem3d(Vector3d.XAxis.TransformBy(this), Vector3d.YAxis.TransformBy(this));
 
         internal Point3d Apply(Point3d p) => new Point3d(
             this[0, 0] * p.X + this[0, 1] * p.Y + this[0, 2] * p.Z + this[0, 3],

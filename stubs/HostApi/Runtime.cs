@@ -13,32 +13,21 @@ namespace Autodesk.AutoCAD.Runtime
     public class CommandMethodAttribute : Attribute
     {
         public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(globalName) { }
         public string GlobalName { get; }
     }
 
-    [Flags]
-    public enum CommandFlags { Modal = 0, Session = 2 }
-
-    public enum ErrorStatus { OK, NullObjectId, WasErased, KeyNotFound, DuplicateRecordName, InvalidInput, NotApplicable }
+    public enum ErrorStatus { NullObjectId = 1, WasErased, KeyNotFound, DuplicateRecordName, InvalidInput }
 
     public class Exception : System.Exception
     {
-        public Exception(ErrorStatus errorStatus) : base("e" + errorStatus) { ErrorStatus = errorStatus; }
-        public Exception(ErrorStatus errorStatus, string message) : base(message) { ErrorStatus = errorStatus; }
-        public ErrorStatus ErrorStatus { get; }
+        public Exception(ErrorStatus errorStatus) : base("e" + errorStatus) { }
+        public Exception(ErrorStatus errorStatus, string message) : base(message) { }
     }
 }
 
 namespace Autodesk.AutoCAD.Colors
 {
-    public enum ColorMethod { ByAci = 195 }
-
-    public class Color
-    {
-        public short ColorIndex { get; private set; }
-        public static Color FromColorIndex(ColorMethod method, short index) => new Color { ColorIndex = index };
-    }
+    public class Color { }
 }
 
 namespace Autodesk.AutoCAD.Internal
@@ -51,7 +40,7 @@ namespace Autodesk.AutoCAD.Internal
 }
 
 // Namespaces the plug-ins name only in a using directive.
-namespace Autodesk.AutoCAD.PlottingServices { public enum PlotType { Display } }
+namespace Autodesk.AutoCAD.PlottingServices { public enum PlotType { } }
 namespace Autodesk.Aec { public static class AecInfo { } }
 namespace Autodesk.Aec.Geometry { public static class AecGeometryInfo { } }
 namespace Autodesk.Civil.Runtime { public static class CivilRuntimeInfo { } }

@@ -14,7 +14,7 @@ namespace Autodesk.AutoCAD.Geometry
 
 namespace Autodesk.AutoCAD.GraphicsInterface
 {
-    public enum TransientDrawingMode { DirectShortTerm, Main, Highlight }
+    public enum TransientDrawingMode { DirectShortTerm }
 
     public class TransientManager
     {

@@ -44,8 +44,8 @@ namespace Program.Tests
             Assert.Equal(3, one.SortingColumn);
             Assert.Equal("Alignment Geometry For <[Name(CP)]>", two.Title);
             var bearing = (SegmentColumnStyle)one.ColumnStyles[5];
-            Assert.Equal("<[Chord Direction(Udeg|FDMSdSp|MB|P4|RN|DSn|CU|AP|EN|DZY|OF)]>", bearing.GetContentStringFormatted(TableSegmentDataType.CurveSegment));
-            Assert.Equal("", bearing.GetContentStringFormatted(TableSegmentDataType.SpiralSegment));
+            Assert.Equal("<[Chord Direction(Udeg|FDMSdSp|MB|P4|RN|DSn|CU|AP|EN|DZY|OF)]>", bearing.Contents[TableSegmentDataType.CurveSegment]);
+            Assert.Equal("", bearing.Contents[TableSegmentDataType.SpiralSegment]);
             Assert.Equal(SlopeFormatType.OneInN, s.All<SettingsAmbient>().Single().Slope.Format.Value);
         }
 

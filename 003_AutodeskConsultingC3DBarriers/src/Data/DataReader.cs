@@ -18,7 +18,6 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
         /// </summary>
         public DataReader Extract(Database database, Validations validations)
         {
-            _alignmentList.Clear();
             foreach (var id in CivilApplication.GetCivilDocument(database).GetAlignmentIds())
             {
                 _alignmentList.Add((Alignment)database.TransactionManager.GetObject(id, OpenMode.ForRead));

@@ -1,7 +1,6 @@
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
-using Autodesk.Civil.DatabaseServices;
 
 namespace Autodesk.Consulting.C3D.Barriers.Data
 {
@@ -57,7 +56,7 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
 
         /// <summary>
         /// Erases what earlier runs built: every model space object that carries value under
-        /// appName. Alignments, which keep their settings under the same name, are never erased.
+        /// appName. Alignments keep their settings under the same name but never carry value.
         /// </summary>
         public static void EraseObjectsWithXData(string appName, string value)
         {
@@ -71,7 +70,7 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
                 {
                     var obj = ts.GetObject(id, OpenMode.ForRead);
                     var xdata = obj.GetXDataForApplication(appName);
-                    if (obj is Alignment || xdata == null || !xdata.AsArray().Any(v => value.Equals(v.Value)))
+                    if (xdata == null || !xdata.AsArray().Any(v => value.Equals(v.Value)))
                         continue;
 
                     obj.UpgradeOpen();

@@ -52,23 +52,15 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.XML
         Friction = false,
         Limit = "4"
       };
-      if (dwgs == null)
-        dwgs = new List<DrawingXML>();
       dwgs.Add(dwg);
     }
 
     /// <summary>
-    /// Puts the entry in place of the one with the same drawing name (or adds it) and writes the
-    /// whole list to the file.
+    /// Writes the whole list to the file. The entry is dwg, which is already in the list, so the
+    /// changes made to it are written with it.
     /// </summary>
     public static void UpdateXMLFileContents(DrawingXML drawing)
     {
-      DrawingXML old = Select_XMLNode(ref dwgs, "DrawingName", drawing.DrawingName);
-      if (old == null)
-        dwgs.Add(drawing);
-      else
-        dwgs[dwgs.IndexOf(old)] = drawing;
-
       XmlSerializer writer = new XmlSerializer(typeof(List<DrawingXML>));
       using (StreamWriter file = new StreamWriter(xmlFileName))
         writer.Serialize(file, dwgs);
