@@ -70,12 +70,17 @@ namespace ClassLibrarySOLTENIX
 
         /// <summary>
         /// Repeats the style setup for each new document, so the styles and the band exist before
-        /// the commands that use them are run.
+        /// the commands that use them are run. The new document is not yet the active one when
+        /// this is raised, so it is made active and locked first.
         /// </summary>
         private void DocumentManager_DocumentCreated(object sender, DocumentCollectionEventArgs e)
         {
-            AddAlignmentStyle();
-            createBand();
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument = e.Document;
+            using (e.Document.LockDocument())
+            {
+                AddAlignmentStyle();
+                createBand();
+            }
         }
 
         /// <summary>
@@ -480,9 +485,9 @@ namespace ClassLibrarySOLTENIX
                 majorMinorHGPLabelStyles = null;
                 try
                 {
-                    // The label style is opened for read only. changeLabel and deleteLabel modify
-                    // it through its own component methods.
-                    majorMinorHGPLabelStyles = dtiBandStyle.MajorIncrementLabelStyleId.GetObject(OpenMode.ForRead) as LabelStyle;
+                    // Each label style is opened for write, since changeLabel and deleteLabel
+                    // remove and add its components.
+                    majorMinorHGPLabelStyles = dtiBandStyle.MajorIncrementLabelStyleId.GetObject(OpenMode.ForWrite) as LabelStyle;
                 }
                 catch (Autodesk.Civil.CivilException ex)
                 {
@@ -494,15 +499,15 @@ namespace ClassLibrarySOLTENIX
                 changeLabel(civDoc, majorMinorHGPLabelStyles);
                 // From here on the opens are not wrapped in try, so a failure propagates out of
                 // createBand, and the transaction is disposed without committing.
-                majorMinorHGPLabelStyles = dtiBandStyle.MinorIncrementLabelStyleId.GetObject(OpenMode.ForRead) as LabelStyle;
+                majorMinorHGPLabelStyles = dtiBandStyle.MinorIncrementLabelStyleId.GetObject(OpenMode.ForWrite) as LabelStyle;
                 changeLabel(civDoc, majorMinorHGPLabelStyles);
-                majorMinorHGPLabelStyles = dtiBandStyle.StationEquationLabelStyleId.GetObject(OpenMode.ForRead) as LabelStyle;
+                majorMinorHGPLabelStyles = dtiBandStyle.StationEquationLabelStyleId.GetObject(OpenMode.ForWrite) as LabelStyle;
                 deleteLabel(civDoc, majorMinorHGPLabelStyles);
-                majorMinorHGPLabelStyles = dtiBandStyle.IncrementalDistanceLabelStyleId.GetObject(OpenMode.ForRead) as LabelStyle;
+                majorMinorHGPLabelStyles = dtiBandStyle.IncrementalDistanceLabelStyleId.GetObject(OpenMode.ForWrite) as LabelStyle;
                 deleteLabel(civDoc, majorMinorHGPLabelStyles);
-                majorMinorHGPLabelStyles = dtiBandStyle.HGPLabelStyleId.GetObject(OpenMode.ForRead) as LabelStyle;
+                majorMinorHGPLabelStyles = dtiBandStyle.HGPLabelStyleId.GetObject(OpenMode.ForWrite) as LabelStyle;
                 changeLabel(civDoc, majorMinorHGPLabelStyles);
-                majorMinorHGPLabelStyles = dtiBandStyle.VGPLabelStyleId.GetObject(OpenMode.ForRead) as LabelStyle;
+                majorMinorHGPLabelStyles = dtiBandStyle.VGPLabelStyleId.GetObject(OpenMode.ForWrite) as LabelStyle;
                 deleteLabel(civDoc, majorMinorHGPLabelStyles);
 
                 // The style and all label changes become visible only at this commit. If any
@@ -886,8 +891,8 @@ namespace ClassLibrarySOLTENIX
                                             // Gravity pipes use their 3D end points. Z minus half
                                             // the inner diameter or width gives the invert, as in
                                             // the pressure pass.
-                                            stationElementDict.Add(pipe.StartStation, pipe.StartPoint.Z - pipe.InnerDiameterOrWidth / 2);
-                                            stationElementDict.Add(pipe.EndStation, pipe.EndPoint.Z - pipe.InnerDiameterOrWidth / 2);
+                                            stationElementDict[pipe.StartStation] = pipe.StartPoint.Z - pipe.InnerDiameterOrWidth / 2;
+                                            stationElementDict[pipe.EndStation] = pipe.EndPoint.Z - pipe.InnerDiameterOrWidth / 2;
                                         }
                                         catch (Autodesk.Civil.CivilException ex)
                                         {
@@ -1414,8 +1419,8 @@ namespace ClassLibrarySOLTENIX
                                                     try
                                                     {
 
-                                                        stationElementDict.Add(pipe.StartStation, pipe.StartPoint.Z - pipe.InnerDiameterOrWidth / 2);
-                                                        stationElementDict.Add(pipe.EndStation, pipe.EndPoint.Z - pipe.InnerDiameterOrWidth / 2);
+                                                        stationElementDict[pipe.StartStation] = pipe.StartPoint.Z - pipe.InnerDiameterOrWidth / 2;
+                                                        stationElementDict[pipe.EndStation] = pipe.EndPoint.Z - pipe.InnerDiameterOrWidth / 2;
                                                     }
                                                     catch (Autodesk.Civil.CivilException ex)
                                                     {

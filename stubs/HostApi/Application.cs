@@ -30,7 +30,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public void Dispose() { }
     }
 
-    public class DocumentCollectionEventArgs : EventArgs { }
+    public class DocumentCollectionEventArgs : EventArgs
+    {
+        internal DocumentCollectionEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
 
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
 
@@ -39,12 +43,15 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Document MdiActiveDocument { get; set; }
         public event DocumentCollectionEventHandler DocumentCreated;
 
-        /// <summary>Opens a stand-in drawing file and makes it the active document.</summary>
+        /// <summary>
+        /// Opens a stand-in drawing file and makes it the active document. As in the host,
+        /// DocumentCreated is raised before the new document becomes the active one.
+        /// </summary>
         public Document Open(string fileName)
         {
             var document = new Document(DrawingFile.Load(fileName));
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(document));
             MdiActiveDocument = document;
-            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs());
             return document;
         }
 

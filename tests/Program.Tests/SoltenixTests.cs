@@ -21,6 +21,26 @@ namespace Program.Tests
             return Session.Run(drawing, new[] { typeof(Utilities).Assembly }, input);
         }
 
+        /// <summary>Runs a session in which each message box is closed as soon as it shows; counts them.</summary>
+        private static Session RunClosingBoxes(out int shown, string drawing, params string[] input)
+        {
+            var count = 0;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    count++;
+                    form.Close();
+                }
+            };
+            timer.Start();
+            var s = Run(drawing, input);
+            timer.Dispose();
+            shown = count;
+            return s;
+        }
+
         private static string Temp(string content)
         {
             var path = Path.GetTempFileName();
@@ -134,6 +154,20 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void GravityPipesJoinedEndToEndGiveOnePviAtTheSharedStationInBothCommands()
+        {
+            var saved = Path.GetTempFileName();
+            var joined = File.ReadAllText(Session.Drawing("pipes.txt")).Replace("start=52,0,10 ", "start=48,0,10.1 ").Replace("startstation=52", "startstation=48");
+            var s = RunClosingBoxes(out var shown, Temp(joined), "InsertDepthToInvertBand", "PV1", "Ground", "SAVEAS " + saved);
+            Assert.Equal(0, shown);
+            Assert.Equal(new[] { new[] { 0, 10.35 }, new[] { 48, 9.95 }, new[] { 100, 9.45 } }, Pvis(s));
+            Assert.Single(s.Named<ProfileView>("PV1").Bands.GetBottomBandItems());
+            s = RunClosingBoxes(out shown, Temp(File.ReadAllText(saved).Replace("end=100,0,9.6", "end=100,0,9.2")), "UpdateProfile", "PV1");
+            Assert.Equal(0, shown);
+            Assert.Equal(new[] { new[] { 0, 10.35 }, new[] { 48, 9.95 }, new[] { 100, 9.05 } }, Pvis(s));
+        }
+
+        [Fact]
         public void PressurePipesJoinedEndToEndGiveOnePviAtTheSharedStationInBothCommands()
         {
             var saved = Path.GetTempFileName();
@@ -175,19 +209,7 @@ namespace Program.Tests
         public void APressurePipeWithoutReferenceAlignmentIsReportedAndLeftOut()
         {
             var drawing = Temp(File.ReadAllText(Session.Drawing("pressure.txt")).Replace("id=30 alignment=10", "id=30"));
-            var shown = 0;
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
-            {
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
-                {
-                    shown++;
-                    form.Close();
-                }
-            };
-            timer.Start();
-            var s = Run(drawing, "InsertDepthToInvertBand", "PV1", "Ground");
-            timer.Dispose();
+            var s = RunClosingBoxes(out var shown, drawing, "InsertDepthToInvertBand", "PV1", "Ground");
             Assert.Equal(1, shown);
             Assert.Equal(new[] { new[] { 35, 17.3 }, new[] { 80, 16.9 } }, Pvis(s));
         }
