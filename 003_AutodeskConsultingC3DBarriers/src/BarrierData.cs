@@ -333,10 +333,10 @@ namespace Autodesk.Consulting.C3D.Barriers
                 points.Add(point);
             }
 
-            //Add the end point when the length is not a multiple of the spacing
-            if (featureLine.Length2D % spacing != 0)
+            //Add the end point when the stepping did not land on it
+            var evaluatePoint = featureLine.GetPointAtDist(featureLine.Length2D);
+            if (!evaluatePoint.IsEqualTo(points[points.Count - 1]))
             {
-                var evaluatePoint = featureLine.GetPointAtDist(featureLine.Length2D);
                 points.Add(evaluatePoint);
             }
 
@@ -345,7 +345,7 @@ namespace Autodesk.Consulting.C3D.Barriers
 
 
         /// <summary>
-        /// Tests to see if a block name exists in the Model
+        /// Tests to see if a block is defined in the drawing
         /// </summary>
         /// <param name="database"></param>
         /// <param name="blockName"></param>
@@ -355,19 +355,10 @@ namespace Autodesk.Consulting.C3D.Barriers
             var found = false;
             using (var ts = database.TransactionManager.StartTransaction())
             {
-                var modelSpace = ts.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(database),
-                    OpenMode.ForRead) as BlockTableRecord;
-                // The check looks for an inserted reference in model space, not for a definition
-                // in the block table, so a defined block with no reference in model space is
-                // treated as missing.
-                foreach (var entityId in modelSpace)
-                {
-                    var entity = ts.GetObject(entityId, OpenMode.ForRead);
-                    if (entity is BlockReference && (entity as BlockReference).Name.ToUpper() == blockName.ToUpper())
-                    {
-                        return true;
-                    }
-                }
+                // A terminal is inserted from its definition, so the block table decides, whether
+                // or not model space holds a reference to it.
+                var blockTable = ts.GetObject(database.BlockTableId, OpenMode.ForRead) as BlockTable;
+                found = blockTable.Has(blockName);
             }
 
             return found;

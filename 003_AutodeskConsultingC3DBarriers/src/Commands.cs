@@ -183,7 +183,16 @@ namespace Autodesk.Consulting.C3D.Barriers
                     so.BasePoint =
                         new Point3d(0.0, 0.0, 0.0); //is the base point of the entity to be swept along the path 
                     var s = new Solid3d();
-                    s.CreateSweptSolid(ent1, curv, so.ToSweepOptions());
+                    try
+                    {
+                        s.CreateSweptSolid(ent1, curv, so.ToSweepOptions());
+                    }
+                    catch
+                    {
+                        // The solid never reached the database, so it is released here.
+                        s.Dispose();
+                        throw;
+                    }
                     var test = s;
 
                     var bt = (BlockTable)ts.GetObject(db.BlockTableId, OpenMode.ForRead);

@@ -69,11 +69,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             SweepPath = new List<Point3d> { new Point3d(0, 0, -zLen / 2), new Point3d(0, 0, zLen / 2) };
         }
 
-        /// <summary>Sweeps a closed curve along a path; anything else cannot make a solid.</summary>
+        /// <summary>Sweeps a closed curve along a path that has length; anything else cannot make a solid.</summary>
         public void CreateSweptSolid(Entity sweepEntity, Curve pathEntity, SweepOptions sweepOptions)
         {
             if (!(sweepEntity is Curve section && (section is Circle || section.Closed)))
                 throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "The sweep profile is not a closed curve.");
+            if (pathEntity.Length == 0)
+                throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "The sweep path has no length.");
             var toBase = sweepOptions.BasePoint.GetVectorTo(Point3d.Origin);
             Profile = section.Path.Select(p => p + toBase).ToList();
             SweepPath = pathEntity.Path.ToList();

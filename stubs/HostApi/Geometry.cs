@@ -56,6 +56,8 @@ namespace Autodesk.AutoCAD.Geometry
         public static Point3d Origin => new Point3d(0, 0, 0);
         public Vector3d GetVectorTo(Point3d p) => new Vector3d(p.X - X, p.Y - Y, p.Z - Z);
         public double DistanceTo(Point3d p) => GetVectorTo(p).Length;
+        /// <summary>Equal within the host's default point tolerance, 1e-10.</summary>
+        public bool IsEqualTo(Point3d p) => DistanceTo(p) <= 1e-10;
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
         public static Point3d operator +(Point3d p, Vector3d v) => new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
         public static bool operator ==(Point3d a, Point3d b) => a.X == b.X && a.Y == b.Y && a.Z == b.Z;

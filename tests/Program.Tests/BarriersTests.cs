@@ -145,11 +145,25 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ATerminalIsBuiltOnlyWhenItsBlockIsInsertedInModelSpace()
+        public void TerminalsAreBuiltFromTheirBlockDefinitionsAlsoOnARerun()
         {
-            var s = Open(Without("BlockReference id=15"));
+            var s = Open(Without("BlockReference"));
             Process(Rows(s, BarrierType.WireRope));
-            Assert.Equal(new[] { "LEAD" }, Terminals(s.Database));
+            Process(Rows(s, BarrierType.WireRope));
+            Assert.Equal(new[] { "LEAD", "TRAIL" }, Terminals(s.Database));
+        }
+
+        [Fact]
+        public void ASweepThatFailsIsReportedAndMakesNoSolid()
+        {
+            var drawing = Path.GetTempFileName();
+            File.WriteAllText(drawing, File.ReadAllText(Session.Drawing("barriers.txt")).Replace("points=10,0;20,0", "points=10,0;10,0"));
+            var s = Open(drawing);
+            foreach (var type in new[] { BarrierType.WireRope, BarrierType.RailLeft })
+            {
+                Assert.Equal("Error. The sweep path has no length.", Process(Rows(s, type)));
+                Assert.Empty(s.All<Solid3d>());
+            }
         }
 
         [Fact]

@@ -307,7 +307,8 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
         /// <summary>
         /// Sweeps the profile made by CreateSweptObject along the path made by
         /// CreateSweptObjectPath. Both must exist for the same barrier type, or the ObjectId access
-        /// throws. SweepAlongPath returns null on failure, and that null is not checked here.
+        /// throws. When SweepAlongPath fails it has already said why and returns null, and no
+        /// solid is made.
         /// </summary>
         public void CreateSweptSolids(Transaction acTrans, Barrier barrier)
         {
@@ -328,6 +329,8 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
                 // Wire rope sweeps one cable at path height and then discards it. Copies of it
                 // become the four actual cables.
                 Solid3d sweepObject = SweepAlongPath(SweepObjectCircle.ObjectId, SweepObjectPoly3DPath.ObjectId);
+                if (sweepObject == null)
+                    return;
 
                 Point3d center = new Point3d(0.00, 0.00, 0.00);
 
@@ -382,24 +385,32 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
                 // Rail and thrie solids are used as swept, with no offset, because their profile
                 // already carries the height in its y values.
                 Solid3d sweepObject = SweepAlongPath(SweepObjectPolyLHS.ObjectId, SweepObjectPoly3DPath.ObjectId);
+                if (sweepObject == null)
+                    return;
                 XData.AddXDataToObject(sweepObject, XData.XDataAppName, XData.XDataValue);
                 sweepObject.Layer = barrier.Layer;
             }
             else if (barrier.Type == BarrierType.RailRight)
             {
                 Solid3d sweepObject = SweepAlongPath(SweepObjectPolyRHS.ObjectId, SweepObjectPoly3DPath.ObjectId);
+                if (sweepObject == null)
+                    return;
                 XData.AddXDataToObject(sweepObject, XData.XDataAppName, XData.XDataValue);
                 sweepObject.Layer = barrier.Layer;
             }
             else if (barrier.Type == BarrierType.ThrieLeft)
             {
                 Solid3d sweepObject = SweepAlongPath(SweepObjectPolyLHS.ObjectId, SweepObjectPoly3DPath.ObjectId);
+                if (sweepObject == null)
+                    return;
                 XData.AddXDataToObject(sweepObject, XData.XDataAppName, XData.XDataValue);
                 sweepObject.Layer = barrier.Layer;
             }
             else if (barrier.Type == BarrierType.ThrieRight)
             {
                 Solid3d sweepObject = SweepAlongPath(SweepObjectPolyRHS.ObjectId, SweepObjectPoly3DPath.ObjectId);
+                if (sweepObject == null)
+                    return;
                 XData.AddXDataToObject(sweepObject, XData.XDataAppName, XData.XDataValue);
                 sweepObject.Layer = barrier.Layer;
             }
@@ -471,7 +482,16 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
                     Solid3d sol_swept = new Solid3d();
 
                     // Figure out our sweeping method
-                    sol_swept.CreateSweptSolid(ent_border, curve_path, OptionsBuilder.ToSweepOptions());
+                    try
+                    {
+                        sol_swept.CreateSweptSolid(ent_border, curve_path, OptionsBuilder.ToSweepOptions());
+                    }
+                    catch
+                    {
+                        // The solid never reached the database, so it is released here.
+                        sol_swept.Dispose();
+                        throw;
+                    }
 
                     // Add our new object to the modelspace
                     Entity ent_swep = sol_swept as Entity;
