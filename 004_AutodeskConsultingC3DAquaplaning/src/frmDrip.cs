@@ -135,9 +135,8 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
         if (System.IO.File.Exists(XMLUtils.xmlFileName))
         {
           XmlSerializer deserializer = new XmlSerializer(typeof(List<DrawingXML>));
-          System.IO.StreamReader reader = new System.IO.StreamReader(XMLUtils.xmlFileName);
-
-          XMLUtils.dwgs = (List<DrawingXML>)deserializer.Deserialize(reader);
+          using (System.IO.StreamReader reader = new System.IO.StreamReader(XMLUtils.xmlFileName))
+            XMLUtils.dwgs = (List<DrawingXML>)deserializer.Deserialize(reader);
 
           // Updates the XML for the current drawing
           string matchProperty = "DrawingName";
@@ -151,8 +150,6 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
             // Then create a new instance of drawingXML
             XMLUtils.InitialiseObject();
           }
-          // close the file
-          reader.Close();
         }
         else
         {
@@ -168,9 +165,11 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
       }
       catch (Exception ex)
       {
-        // A read or write failure only shows a message. Loading then goes on with whatever
-        // XMLUtils.dwg holds.
+        // A read or write failure shows a message. Loading then goes on with this drawing's
+        // entry, a new one with the defaults when XMLUtils.dwg holds no entry for it.
         MessageBox.Show("Cannot open XML File. " + ex.Message);
+        if (XMLUtils.dwg?.DrawingName != acDoc.Name)
+          XMLUtils.InitialiseObject();
       }
     }
 

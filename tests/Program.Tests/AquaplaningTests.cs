@@ -101,6 +101,16 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AnUnreadableSettingsFileIsReportedAndTheFormOpensWithTheDefaults()
+        {
+            File.WriteAllText(Settings, "<broken");
+            var s = Session.ClosingBoxes(out var shown, () => Run(With("btnDrip")));
+            Assert.Equal(1, shown);
+            Assert.Contains("txtIntensity: 50", s.Output);
+            Assert.Equal(Drawing, Saved().Single().DrawingName);
+        }
+
+        [Fact]
         public void LimitIsFiveBelowEightyWithoutHighFrictionElseFour()
         {
             var s = Run("cmbDesignSpeed=70", "chkFriction=true", "chkFriction=false", "cmbDesignSpeed=80", "chkFriction=true");

@@ -1,6 +1,8 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using StandIn;
 using Xunit;
@@ -31,6 +33,26 @@ namespace Program.Tests
                 host.Load(plugin);
             host.Run();
             return new Session { Output = output.ToString() };
+        }
+
+        /// <summary>Runs a session in which each message box is closed as soon as it shows; counts them.</summary>
+        public static Session ClosingBoxes(out int shown, Func<Session> run)
+        {
+            var count = 0;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (o, e) =>
+            {
+                foreach (var box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    count++;
+                    box.Close();
+                }
+            };
+            timer.Start();
+            var s = run();
+            timer.Dispose();
+            shown = count;
+            return s;
         }
 
         public T[] All<T>() => Database.Objects.OfType<T>().ToArray();

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Autodesk.Civil;
 using Autodesk.Civil.DatabaseServices;
 using Autodesk.Civil.DatabaseServices.Styles;
@@ -19,26 +18,6 @@ namespace Program.Tests
             Utilities.newProf = null;
             Utilities.profileView = null;
             return Session.Run(drawing, new[] { typeof(Utilities).Assembly }, input);
-        }
-
-        /// <summary>Runs a session in which each message box is closed as soon as it shows; counts them.</summary>
-        private static Session RunClosingBoxes(out int shown, string drawing, params string[] input)
-        {
-            var count = 0;
-            var timer = new Timer { Interval = 200 };
-            timer.Tick += (o, e) =>
-            {
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
-                {
-                    count++;
-                    form.Close();
-                }
-            };
-            timer.Start();
-            var s = Run(drawing, input);
-            timer.Dispose();
-            shown = count;
-            return s;
         }
 
         private static string Temp(string content)
@@ -158,11 +137,11 @@ namespace Program.Tests
         {
             var saved = Path.GetTempFileName();
             var joined = File.ReadAllText(Session.Drawing("pipes.txt")).Replace("start=52,0,10 ", "start=48,0,10.1 ").Replace("startstation=52", "startstation=48");
-            var s = RunClosingBoxes(out var shown, Temp(joined), "InsertDepthToInvertBand", "PV1", "Ground", "SAVEAS " + saved);
+            var s = Session.ClosingBoxes(out var shown, () => Run(Temp(joined), "InsertDepthToInvertBand", "PV1", "Ground", "SAVEAS " + saved));
             Assert.Equal(0, shown);
             Assert.Equal(new[] { new[] { 0, 10.35 }, new[] { 48, 9.95 }, new[] { 100, 9.45 } }, Pvis(s));
             Assert.Single(s.Named<ProfileView>("PV1").Bands.GetBottomBandItems());
-            s = RunClosingBoxes(out shown, Temp(File.ReadAllText(saved).Replace("end=100,0,9.6", "end=100,0,9.2")), "UpdateProfile", "PV1");
+            s = Session.ClosingBoxes(out shown, () => Run(Temp(File.ReadAllText(saved).Replace("end=100,0,9.6", "end=100,0,9.2")), "UpdateProfile", "PV1"));
             Assert.Equal(0, shown);
             Assert.Equal(new[] { new[] { 0, 10.35 }, new[] { 48, 9.95 }, new[] { 100, 9.05 } }, Pvis(s));
         }
@@ -209,7 +188,7 @@ namespace Program.Tests
         public void APressurePipeWithoutReferenceAlignmentIsReportedAndLeftOut()
         {
             var drawing = Temp(File.ReadAllText(Session.Drawing("pressure.txt")).Replace("id=30 alignment=10", "id=30"));
-            var s = RunClosingBoxes(out var shown, drawing, "InsertDepthToInvertBand", "PV1", "Ground");
+            var s = Session.ClosingBoxes(out var shown, () => Run(drawing, "InsertDepthToInvertBand", "PV1", "Ground"));
             Assert.Equal(1, shown);
             Assert.Equal(new[] { new[] { 35, 17.3 }, new[] { 80, 16.9 } }, Pvis(s));
         }
