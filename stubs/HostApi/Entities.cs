@@ -16,7 +16,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Vector3d Normal = Vector3d.ZAxis;
         internal ObjectId BlockTableRecord;
         public double Rotation { get; set; }
-        public string Name => ((BlockTableRecord)BlockTableRecord.GetObject(OpenMode.ForRead)).Name;
+        internal string Name => ((BlockTableRecord)BlockTableRecord.GetObject(OpenMode.ForRead)).Name;
 
         /// <summary>The plane's own X axis: the usual rule for a plane given by its normal.</summary>
         private static Vector3d PlaneX(Vector3d n) => n.GetPerpendicularVector();
