@@ -86,8 +86,8 @@ namespace Autodesk.Consulting.C3D.Barriers
                     using (var ts = db.TransactionManager.StartTransaction())
                     {
                         var dataReader = new DataReader();
-                        var tolerance = new Validations();
-                        var alignmentList = dataReader.Extract(doc.Database, tolerance);
+                        var validations = new Validations();
+                        var alignmentList = dataReader.Extract(doc.Database, validations);
                         foreach (var alignment in alignmentList._alignmentList)
                         {
                             // XData is written before the geometry is built, so the settings are

@@ -150,8 +150,8 @@ namespace Autodesk.Consulting.C3D.Barriers
         /// <summary>
         /// Extrudes a profile along a path
         /// </summary>
-        /// <param name="objShape"></param>
-        /// <param name="objPath"></param>
+        /// <param name="objShape">profile to extrude</param>
+        /// <param name="objPath">path to follow</param>
         /// <returns></returns>
         public Solid3d? SweepAlongPath(ObjectId objShape, ObjectId objPath)
         {
@@ -159,14 +159,12 @@ namespace Autodesk.Consulting.C3D.Barriers
             var db = doc.Database;
             var ed = doc.Editor;
 
-            var entId1 = objShape; //profile to extrude
-            var entId2 = objPath; //path to follow
             using (var ts = db.TransactionManager.StartTransaction())
             {
                 try
                 {
-                    var ent1 = ts.GetObject(entId1, OpenMode.ForRead) as Entity;
-                    var curv = ts.GetObject(entId2, OpenMode.ForRead) as Curve;
+                    var ent1 = ts.GetObject(objShape, OpenMode.ForRead) as Entity;
+                    var curv = ts.GetObject(objPath, OpenMode.ForRead) as Curve;
                     // Either id may open as an object of another type; the as casts then give null
                     // and the sweep is abandoned with no change committed.
                     if (ent1 == null || curv == null)
@@ -193,13 +191,12 @@ namespace Autodesk.Consulting.C3D.Barriers
                         s.Dispose();
                         throw;
                     }
-                    var test = s;
 
                     var bt = (BlockTable)ts.GetObject(db.BlockTableId, OpenMode.ForRead);
                     var btr = (BlockTableRecord)ts.GetObject(bt[BlockTableRecord.ModelSpace],
                         OpenMode.ForWrite);
-                    btr.AppendEntity(test);
-                    ts.AddNewlyCreatedDBObject(test, true);
+                    btr.AppendEntity(s);
+                    ts.AddNewlyCreatedDBObject(s, true);
                     ts.Commit();
                     return s;
                 }

@@ -446,17 +446,13 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
             Database acCurDb = acDoc.Database;
             Editor ed = acDoc.Editor;
 
-            // Give our selected entities better names for easier reference
-            ObjectId Sweep_is_id = objShape;
-            ObjectId Sweep_ip_id = objPath;
-
             using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
             {
                 try
                 {
                     // Collect our solid and our path
-                    Entity ent_border = acTrans.GetObject(Sweep_is_id, OpenMode.ForRead) as Entity;
-                    Curve curve_path = acTrans.GetObject(Sweep_ip_id, OpenMode.ForRead) as Curve;
+                    Entity ent_border = acTrans.GetObject(objShape, OpenMode.ForRead) as Entity;
+                    Curve curve_path = acTrans.GetObject(objPath, OpenMode.ForRead) as Curve;
 
                     // Make sure our curve and profile are valid
                     if (ent_border == null || curve_path == null)
@@ -493,9 +489,6 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
                         throw;
                     }
 
-                    // Add our new object to the modelspace
-                    Entity ent_swep = sol_swept as Entity;
-
                     // Open the BlockTable
                     BlockTable acBlkTbl;
                     // Model space is opened again inside this nested transaction. The outer
@@ -509,8 +502,8 @@ namespace Autodesk.Consulting.C3D.Barriers.Data
                                                     OpenMode.ForWrite) as BlockTableRecord;
 
                     // Save the new solid to the model space and the transaction
-                    acBlkTblRec.AppendEntity(ent_swep);
-                    acTrans.AddNewlyCreatedDBObject(ent_swep, true);
+                    acBlkTblRec.AppendEntity(sol_swept);
+                    acTrans.AddNewlyCreatedDBObject(sol_swept, true);
 
                     // Save the changes
                     acTrans.Commit();
