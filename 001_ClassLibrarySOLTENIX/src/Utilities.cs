@@ -56,9 +56,9 @@ namespace ClassLibrarySOLTENIX
             CivilDocument civDoc = Autodesk.Civil.ApplicationServices.CivilApplication.ActiveDocument;
             Editor aeditor = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
             Database db = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database;
-            SettingsAmbient settigns = civDoc.Settings.DrawingSettings.AmbientSettings;
+            SettingsAmbient settings = civDoc.Settings.DrawingSettings.AmbientSettings;
             // Ambient slope is shown as 1:n rather than as a percent, for the active drawing only.
-            settigns.Slope.Format.Value = SlopeFormatType.OneInN;
+            settings.Slope.Format.Value = SlopeFormatType.OneInN;
         }
 
         public void Terminate()
@@ -162,13 +162,13 @@ namespace ClassLibrarySOLTENIX
 
                     // Finds the last column whose runtime type name contains "SegmentColumnStyle".
                     // The result is not read anywhere later in this method.
-                    SegmentColumnStyle test = null;
+                    SegmentColumnStyle segmentColumn = null;
                     for (int i = 0; i < alignmentColumnStyles.Count; i++)
                     {
                         object col = alignmentColumnStyles[i];
                         if (col.GetType().ToString().Contains("SegmentColumnStyle"))
                         {
-                            test = col as SegmentColumnStyle;
+                            segmentColumn = col as SegmentColumnStyle;
                         }
                     }
 
@@ -322,13 +322,13 @@ namespace ClassLibrarySOLTENIX
                         }
                     }
 
-                    SegmentColumnStyle test2 = null;
+                    SegmentColumnStyle segmentColumn2 = null;
                     for (int i = 0; i < alignmentColumnStyles2.Count; i++)
                     {
                         object col = alignmentColumnStyles2[i];
                         if (col.GetType().ToString().Contains("SegmentColumnStyle"))
                         {
-                            test2 = col as SegmentColumnStyle;
+                            segmentColumn2 = col as SegmentColumnStyle;
                         }
                     }
 
@@ -848,18 +848,18 @@ namespace ClassLibrarySOLTENIX
                         {
                             foreach (ObjectId id in ids)
                             {
-                                Autodesk.Civil.DatabaseServices.Network nework = null;
+                                Autodesk.Civil.DatabaseServices.Network network = null;
                                 try
                                 {
 
-                                    nework = tr2.GetObject(id, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Network;
+                                    network = tr2.GetObject(id, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Network;
                                 }
                                 catch (Autodesk.Civil.CivilException ex)
                                 {
                                     MessageBox.Show(ex.Message);
                                 }
-                                // Throws if a network could not be opened and nework stayed null.
-                                foreach (ObjectId pipe2Id in nework.GetPipeIds())
+                                // Throws if a network could not be opened and network stayed null.
+                                foreach (ObjectId pipe2Id in network.GetPipeIds())
                                 {
                                     pnIds.Add(pipe2Id);
                                 }
@@ -1078,11 +1078,11 @@ namespace ClassLibrarySOLTENIX
                                         surfaceProfileId = per.ObjectId;
 
                                         dtiBandID = bs.Id;
-                                        Autodesk.Civil.DatabaseServices.Profile newSurfaceTest = null;
+                                        Autodesk.Civil.DatabaseServices.Profile surfaceProfile = null;
 
                                         try
                                         {
-                                            newSurfaceTest = tr3.GetObject(surfaceProfileId, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Profile;
+                                            surfaceProfile = tr3.GetObject(surfaceProfileId, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Profile;
                                         }
                                         catch (Autodesk.Civil.CivilException ex)
                                         {
@@ -1091,9 +1091,9 @@ namespace ClassLibrarySOLTENIX
 
                                         // The surface profile's start and end stations are read,
                                         // but nothing below uses them.
-                                        double s = newSurfaceTest.StartingStation;
+                                        double s = surfaceProfile.StartingStation;
 
-                                        double e = newSurfaceTest.EndingStation;
+                                        double e = surfaceProfile.EndingStation;
 
 
                                         profileViewBandItems.Add(dtiBandID);
@@ -1109,7 +1109,7 @@ namespace ClassLibrarySOLTENIX
                                         profileViewBandItems.Last().MinorInterval = 10;   // set station labels spacing
                                         // Profile1 is the surface and Profile2 the invert. The
                                         // band label field subtracts them in that order.
-                                        profileViewBandItems.Last().Profile1Id = newSurfaceTest.ObjectId;
+                                        profileViewBandItems.Last().Profile1Id = surfaceProfile.ObjectId;
                                         profileViewBandItems.Last().Profile2Id = newProf.ObjectId;
                                         profileView.Bands.SetBottomBandItems(profileViewBandItems);
                                         // Only one band is added, even if more than one style
@@ -1373,14 +1373,12 @@ namespace ClassLibrarySOLTENIX
                             aeditor.Regen();
                             try
                             {
-                                Autodesk.Civil.DatabaseServices.ProfileView profileViewTest = null;
                                 using (Autodesk.AutoCAD.DatabaseServices.Transaction tr2 = db.TransactionManager.StartTransaction())
                                 {
 
                                     try
                                     {
-                                        profileViewTest = tr2.GetObject(profileView.Id, OpenMode.ForWrite) as Autodesk.Civil.DatabaseServices.ProfileView;
-                                        profileView = profileViewTest;
+                                        profileView = tr2.GetObject(profileView.Id, OpenMode.ForWrite) as Autodesk.Civil.DatabaseServices.ProfileView;
                                     }
                                     catch (Autodesk.Civil.CivilException ex)
                                     {
@@ -1389,24 +1387,24 @@ namespace ClassLibrarySOLTENIX
                                     ObjectIdCollection pnIds = new ObjectIdCollection();
                                     ObjectIdCollection ids = civDoc.GetPipeNetworkIds();
                                     // Lets a failure inside the pipe loop also stop the outer loop
-                                    // over networks at line 1216.
+                                    // over networks.
                                     bool loop = true;
                                     if (ids.Count != 0)
                                     {
                                         var stationElementDict = new Dictionary<double, double>();
                                         foreach (ObjectId id in ids)
                                         {
-                                            Autodesk.Civil.DatabaseServices.Network nework = null;
+                                            Autodesk.Civil.DatabaseServices.Network network = null;
                                             try
                                             {
 
-                                                nework = tr2.GetObject(id, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Network;
+                                                network = tr2.GetObject(id, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Network;
                                             }
                                             catch (Autodesk.Civil.CivilException ex)
                                             {
                                                 MessageBox.Show(ex.Message);
                                             }
-                                            ObjectIdCollection gravityPipeIds = nework.GetPipeIds();
+                                            ObjectIdCollection gravityPipeIds = network.GetPipeIds();
                                             Autodesk.Civil.DatabaseServices.Pipe pipe = null;
                                             for (int i = 0; i < gravityPipeIds.Count; i++)
                                             {
