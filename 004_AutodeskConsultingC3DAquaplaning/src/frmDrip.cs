@@ -28,7 +28,7 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
     public static Database acDBDoc;
     public static CivilDocument civDoc;
     public static Editor ed;
-    public static ObjectIdCollection surfaceoIds;
+    public static ObjectIdCollection surfaceIds;
     public static TinSurface tinSurface;
 
     public static List<Point3d> ptListFeatureline;
@@ -70,7 +70,7 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
       Process.lblAquaplaningCalcs1 = lblAquaplaningCalcs1;
       Process.lblAquaplaningCalcs2 = lblAquaplaningCalcs2;
       Process.txtTextureDepth = txtTextureDepth;
-      Process.txtDesignSpeed = cmbDesignSpeed;
+      Process.cmbDesignSpeed = cmbDesignSpeed;
       Process.txtLimit = txtLimit;
 
       // Initalise 'display only' controls
@@ -260,9 +260,6 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
           double.TryParse(txtCoordY.Text, out y);
           Point2d pXY = new Point2d(x, y);
 
-          //make a polyline based on the Point3dList
-
-          Polyline3d lnBarrier = new Polyline3d();
           // The edge-line points come from btnTerminator_Click. They stay static, so they carry
           // over between runs of the form until another pick replaces them.
           if (ptListFeatureline == null)
@@ -271,11 +268,11 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
             return;
           }
           // ptListFeatureline is static and put in from th profuleFactory
-          lnBarrier = PolylineUtils.Create3DPolylineFromPointList(ptListFeatureline);
+          //make a polyline based on the Point3dList
+          Polyline3d lnBarrier = PolylineUtils.Create3DPolylineFromPointList(ptListFeatureline);
 
           //make a pline from the waterdrop points
-          Polyline3d lnDrip = new Polyline3d();
-          lnDrip = PolylineUtils.Create3DPolylineFromPointList(waterDrop.Point3dListDrip);
+          Polyline3d lnDrip = PolylineUtils.Create3DPolylineFromPointList(waterDrop.Point3dListDrip);
 
           // Convert.ToInt32 throws unless the intersection text is a whole number.
           waterDropCalc = new WaterdropCalc(lnDrip, lnBarrier, System.Convert.ToInt32(txtIntersection.Text));
@@ -314,14 +311,14 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
 
     private void InitialiseComboBoxSurface(ComboBox comboBox)
     {
-      surfaceoIds = civDoc.GetSurfaceIds();
+      surfaceIds = civDoc.GetSurfaceIds();
       using (Transaction tr = acDBDoc.TransactionManager.StartTransaction())
       {
 
-        foreach (ObjectId surfaceoId in surfaceoIds)
+        foreach (ObjectId surfaceId in surfaceIds)
         {
           Autodesk.Civil.DatabaseServices.Surface tmpSurface =
-            tr.GetObject(surfaceoId, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Surface;
+            tr.GetObject(surfaceId, OpenMode.ForRead) as Autodesk.Civil.DatabaseServices.Surface;
           // Only TIN surfaces are listed, so every name in the combo box can be matched back to a
           // TinSurface in GetCurrentSurfaceFromComboBox.
           if (tmpSurface is TinSurface)
@@ -349,10 +346,10 @@ namespace Autodesk.Consulting.C3D.Aquaplaning
       using (Transaction tr = acDBDoc.TransactionManager.StartTransaction())
       {
 
-        foreach (ObjectId surfaceoId in surfaceoIds)
+        foreach (ObjectId surfaceId in surfaceIds)
         {
           TinSurface tmpSurface =
-            tr.GetObject(surfaceoId, OpenMode.ForRead) as TinSurface;
+            tr.GetObject(surfaceId, OpenMode.ForRead) as TinSurface;
           // Names are matched without regard to case. If two TIN surfaces differ only in case, the
           // first one found is used.
           if (tmpSurface != null && tmpSurface.Name.ToUpper() == comboBox.SelectedItem.ToString().ToUpper())

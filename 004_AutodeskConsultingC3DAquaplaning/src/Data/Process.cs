@@ -15,7 +15,7 @@ namespace Autodesk.Consulting.C3D.Aquaplaning.Data
     public static Label lblAquaplaningCalcs1;
     public static Label lblAquaplaningCalcs2;
     public static TextBox txtTextureDepth;
-    public static ComboBox txtDesignSpeed;
+    public static ComboBox cmbDesignSpeed;
     public static TextBox txtLimit;
   }
 }
